@@ -2,7 +2,6 @@ using System.Collections;
 using System.IO;
 using TORVILOR;
 using AssetBundleBrowser.AssetBundlePacker;
-using LuaExtension;
 using UnityEngine;
 using AssetBundleBrowser;
 

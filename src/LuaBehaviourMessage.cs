@@ -11,10 +11,10 @@ public class LuaBehaviourMessageBase : MonoBehaviour
     /// Filled in by Setup at runtime rather than set in the inspector.
     /// </summary>
     [HideInInspector]
-    public LuaBehaviour mLuaBehaviour = null; //main script to define this script
+    public LuaBehaviourMain mLuaBehaviour = null; //main script to define this script
 
     //重要：不可重复调用Setup
-    public virtual void Setup(LuaBehaviour luaBehaviour)
+    public virtual void Setup(LuaBehaviourMain luaBehaviour)
     {
         // Subclasses read hooks from returnScriptEnv right after this call, so the owner's script
         // must already have produced its instance table.
@@ -31,7 +31,7 @@ internal class LuaCollisionBehaviour : LuaBehaviourMessageBase
     Action<LuaTable, Collision> luaOnCollisionEnter;
     Action<LuaTable, Collision> luaOnCollisionExit;
 
-    public override void Setup(LuaBehaviour luaBehaviour)
+    public override void Setup(LuaBehaviourMain luaBehaviour)
     {
         base.Setup(luaBehaviour);
 
@@ -63,7 +63,7 @@ internal class LuaCollisionBehaviour2D : LuaBehaviourMessageBase
     Action<LuaTable, Collision2D> luaOnCollisionEnter2D;
     Action<LuaTable, Collision2D> luaOnCollisionExit2D;
 
-    public override void Setup(LuaBehaviour luaBehaviour)
+    public override void Setup(LuaBehaviourMain luaBehaviour)
     {
         base.Setup(luaBehaviour);
 
@@ -96,7 +96,7 @@ internal class LuaCollisionStayBehaviour : LuaBehaviourMessageBase
 {
     Action<LuaTable, Collision> luaOnCollisionStay;
 
-    public override void Setup(LuaBehaviour luaBehaviour)
+    public override void Setup(LuaBehaviourMain luaBehaviour)
     {
         base.Setup(luaBehaviour);
 
@@ -116,7 +116,7 @@ internal class LuaCollisionStayBehaviour2D : LuaBehaviourMessageBase
 {
     Action<LuaTable, Collision2D> luaOnCollisionStay2D;
 
-    public override void Setup(LuaBehaviour luaBehaviour)
+    public override void Setup(LuaBehaviourMain luaBehaviour)
     {
         base.Setup(luaBehaviour);
         mLuaBehaviour.returnScriptEnv.Get("OnCollisionStay2D", out luaOnCollisionStay2D);
@@ -140,7 +140,7 @@ internal class LuaTriggerBehaviour : LuaBehaviourMessageBase
     Action<LuaTable, Collider> luaOnTriggerStay;
     Action<LuaTable, Collider> luaOnTriggerExit;
 
-    public override void Setup(LuaBehaviour luaBehaviour)
+    public override void Setup(LuaBehaviourMain luaBehaviour)
     {
         base.Setup(luaBehaviour);
 
@@ -178,7 +178,7 @@ internal class LuaTriggerBehaviour2D : LuaBehaviourMessageBase
     Action<LuaTable, Collider2D> luaOnTriggerStay2D;
     Action<LuaTable, Collider2D> luaOnTriggerExit2D;
 
-    public override void Setup(LuaBehaviour luaBehaviour)
+    public override void Setup(LuaBehaviourMain luaBehaviour)
     {
         base.Setup(luaBehaviour);
 

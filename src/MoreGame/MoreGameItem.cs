@@ -20,6 +20,8 @@ namespace MoreGame
         /// </summary>
         [SerializeField] public string isNew; // 是否是新游戏
         [SerializeField] public string linkType; // 游戏私有协议字段
+        [System.NonSerialized] public bool hasRequested; // 本次运行是否已请求过图片
+        public string pictureURL { get { return this is BannerItem ? banPic : icon; } } // 展示的图片: 方形用大图, 横版用图标
     }
 
     /// <summary>

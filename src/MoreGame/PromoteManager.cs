@@ -142,9 +142,22 @@ namespace MoreGame{
         /// <summary>
         /// 初始化
         /// </summary>
-        public void DoInit(){}
+        public void DoInit(){
+            if(isInited){
+                return;
+            }
+            isInited = true;
+            var go = Instantiate(Resources.Load<GameObject>("PromoteUI"));
+            DontDestroyOnLoad(go);
+            mUIScript = go.GetComponent<PromoteUIScript>();
+            StartCoroutine(DoWork());
+        }
 
         public void ShowInterstitial(){
+            if(!mUIScript){
+                DoInit();
+            }
+            mUIScript.OpenInterstitial();
         }
 
         /// <summary>

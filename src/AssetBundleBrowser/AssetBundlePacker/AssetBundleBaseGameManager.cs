@@ -499,6 +499,7 @@ namespace AssetBundleBrowser.AssetBundlePacker
 
 		public void DisposeAssetBundleTemporary(bool unload_assetbundle, bool unload_all_loaded_objects)
 		{
+			if (unload_assetbundle) StartCoroutine(WaitForDisposeTemporary(unload_all_loaded_objects));
 		}
 
 		private System.Collections.IEnumerator WaitForDisposeTemporary(bool unload_all_loaded_objects)

@@ -24,11 +24,11 @@ namespace XLua.CSObjectWrap
             System.Type type = typeof(Parabola);
             Utils.BeginObjectRegister(type, L, translator, 0, 5, 10, 10);
 			
-			Utils.RegisterFunc(L, Utils.OBJ_META_IDX, "Run", _m_Run);
-			Utils.RegisterFunc(L, Utils.OBJ_META_IDX, "EnableRotation", _m_EnableRotation);
-			Utils.RegisterFunc(L, Utils.OBJ_META_IDX, "GetDistanceTo2Last", _m_GetDistanceTo2Last);
-			Utils.RegisterFunc(L, Utils.OBJ_META_IDX, "GetMovePercentage", _m_GetMovePercentage);
-			Utils.RegisterFunc(L, Utils.OBJ_META_IDX, "OnPlayFinish", _e_OnPlayFinish);
+			Utils.RegisterFunc(L, Utils.METHOD_IDX, "Run", _m_Run);
+			Utils.RegisterFunc(L, Utils.METHOD_IDX, "EnableRotation", _m_EnableRotation);
+			Utils.RegisterFunc(L, Utils.METHOD_IDX, "GetDistanceTo2Last", _m_GetDistanceTo2Last);
+			Utils.RegisterFunc(L, Utils.METHOD_IDX, "GetMovePercentage", _m_GetMovePercentage);
+			Utils.RegisterFunc(L, Utils.METHOD_IDX, "OnPlayFinish", _e_OnPlayFinish);
 
 			
 			Utils.RegisterFunc(L, Utils.GETTER_IDX, "mContolPointArray", _g_get_mContolPointArray);

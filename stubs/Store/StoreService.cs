@@ -1,0 +1,51 @@
+// Stand-in for the app store's billing service: keeps the product ids it is given; every product
+// is unpaid unless a test itself marks it paid. Not any store SDK's code.
+using System.Collections.Generic;
+
+namespace Store
+{
+    public static class StoreService
+    {
+        static readonly HashSet<string> products = new HashSet<string>();
+        static readonly HashSet<string> paid = new HashSet<string>();
+        static readonly object gate = new object();
+
+        // Adds the ids to the known products (the store's product list from the plist).
+        public static void SyncProducts(IEnumerable<string> ids)
+        {
+            lock (gate)
+            {
+                foreach (var id in ids)
+                {
+                    products.Add(id);
+                }
+            }
+        }
+
+        public static IReadOnlyCollection<string> Products
+        {
+            get { lock (gate) { return new List<string>(products); } }
+        }
+
+        // False unless a test called MarkPaidForTest with this id.
+        public static bool IsPaid(string id)
+        {
+            lock (gate) { return paid.Contains(id); }
+        }
+
+        public static void MarkPaidForTest(string id)
+        {
+            lock (gate) { paid.Add(id); }
+        }
+
+        // Forgets every product and every paid mark.
+        public static void Reset()
+        {
+            lock (gate)
+            {
+                products.Clear();
+                paid.Clear();
+            }
+        }
+    }
+}
