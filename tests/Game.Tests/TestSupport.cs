@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using AssetBundleBrowser.AssetBundlePacker;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Base of every test: a clean engine, and its own temporary data and persistent folders.
+    /// </summary>
+    public abstract class StandInTest : IDisposable
+    {
+        protected readonly string Root;
+
+        protected StandInTest()
+        {
+            StandIn.Reset();
+            Store.StoreService.Reset();
+            ResourcesManager.LoadPattern = new DefaultLoadPattern();
+            SceneResourcesManager.LoadPattern = ResourcesManager.LoadPattern;
+            ResourcesManager.SetGameFolderName(string.Empty);
+            Root = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            StandIn.DataPath = Path.Combine(Root, "Assets");
+            StandIn.PersistentDataPath = Path.Combine(Root, "persistent");
+            Directory.CreateDirectory(StandIn.PersistentDataPath);
+            WriteFile("Assets/Resources/SettingAsset.asset", Settings());
+        }
+
+        /// <summary>The settings asset's JSON, with the given fields changed (e.g. "\"GameName\":\"Game002\"").</summary>
+        protected static string Settings(params string[] fields)
+        {
+            var all = new List<string> { "\"IsNeedHotFix\":false", "\"isLoadFromAssetBundle\":false",
+                "\"Language\":\"English\"", "\"GameName\":\"Game001\"", "\"isSingleGameApp\":false",
+                "\"isUseProductionServerInDebug\":true", "\"IsStaging\":false", "\"Channel\":\"GooglePlay\"" };
+            foreach (string field in fields)
+            {
+                string key = field.Substring(0, field.IndexOf(':'));
+                all.RemoveAll(f => f.StartsWith(key + ":"));
+                all.Add(field);
+            }
+            return "{" + string.Join(",", all) + "}";
+        }
+
+        /// <summary>Full path of a path relative to the test's root ("Assets/..." or "persistent/...").</summary>
+        protected string PathOf(string relative) => Path.Combine(Root, relative);
+
+        protected string WriteFile(string relative, string text) => WriteBytes(relative, Encoding.UTF8.GetBytes(text));
+
+        protected string WriteBytes(string relative, byte[] bytes)
+        {
+            string path = PathOf(relative);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, bytes);
+            return path;
+        }
+
+        /// <summary>A bundle in the stand-in's form: a zip whose entries are lower-case asset paths.</summary>
+        protected string WriteBundle(string relative, IDictionary<string, byte[]> entries)
+        {
+            string path = PathOf(relative);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (ZipArchive zip = ZipFile.Open(path, ZipArchiveMode.Create))
+            {
+                foreach (var entry in entries)
+                {
+                    using (Stream stream = zip.CreateEntry(entry.Key.ToLowerInvariant()).Open())
+                        stream.Write(entry.Value, 0, entry.Value.Length);
+                }
+            }
+            return path;
+        }
+
+        /// <summary>A PNG of the given size filled with one colour.</summary>
+        protected static byte[] Png(int width, int height, Color32 color)
+        {
+            var texture = new Texture2D(width, height);
+            var pixels = new Color32[width * height];
+            for (int i = 0; i < pixels.Length; i++) pixels[i] = color;
+            texture.SetPixels32(pixels);
+            texture.Apply();
+            return texture.EncodeToPNG();
+        }
+
+        /// <summary>Steps frames until the condition holds; fails after the given time.</summary>
+        protected static void StepUntil(Func<bool> condition, float seconds = 5f)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < seconds, "condition not reached in time");
+                StandIn.Step();
+                if (Time.frameCount % 10 == 0) System.Threading.Thread.Sleep(1);
+            }
+        }
+
+        public virtual void Dispose()
+        {
+            StandIn.Reset();
+            try { Directory.Delete(Root, true); } catch (IOException) { }
+        }
+    }
+}
