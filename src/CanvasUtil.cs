@@ -586,12 +586,12 @@ public class CanvasUtil : MonoBehaviour {
                 case mCanvasCleanEffectSaveShader:
                     return ResourcesManager.LoadByRelativePath("Material/CanvasCleanEffectSave.mat") as Material;
                 case "Custom/CanvasCleanEffect":
-                    return ResourcesManager.LoadByRelativePath("Material/CanvasDrawColorEffect.mat") as Material;
-                case mCanvasDrawColorShader:
                     return ResourcesManager.LoadByRelativePath("Material/CanvasCleanEffect.mat") as Material;
+                case mCanvasDrawColorShader:
+                    return ResourcesManager.LoadByRelativePath("Material/CanvasDrawColorEffect.mat") as Material;
                 case "Custom/CanvasDrawColorEffectInBlack":
                     return ResourcesManager.LoadByRelativePath("Material/CanvasDrawColorEffectInBlack.mat") as Material;
-                case "CanvasDrawColorEffectInEyelash":
+                case "Custom/CanvasDrawColorEffectInEyelash":
                     return ResourcesManager.LoadByRelativePath("Material/CanvasDrawColorEffectInEyelash.mat") as Material;
             default:
                     return null;

@@ -112,9 +112,7 @@ public class CircleTip : MonoBehaviour
         };
 
         m_animation = gameObject.GetComponent<Animation>();
-        // Only the clip named "CircleTip" gets the end event. A different m_aniName plays, but
-        // AniFinish never runs for it.
-        func( "CircleTip", "AniFinish" );
+        func( m_aniName, "AniFinish" );
      
         m_scale   = this.transform.localScale;
         m_position = this.transform.localPosition;

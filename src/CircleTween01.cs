@@ -79,15 +79,13 @@ public class CircleTween01 : MonoBehaviour {
 
 		if(m_isCircle)
 		{
-		        // The angle is converted with Rad2Deg before Cos and Sin, which take radians, so
-		        // each step of m_angle moves about 57 times as far around the path.
-		        x = m_radius * Mathf.Cos(m_angle * Mathf.Rad2Deg);
-		        y = m_radius * Mathf.Sin(m_angle * Mathf.Rad2Deg);
+		        x = m_radius * Mathf.Cos(m_angle);
+		        y = m_radius * Mathf.Sin(m_angle);
 		}
 		else
 		{
-				x = m_width * Mathf.Cos(m_angle * Mathf.Rad2Deg);
-		        y = m_height * Mathf.Sin(m_angle * Mathf.Rad2Deg);
+				x = m_width * Mathf.Cos(m_angle);
+		        y = m_height * Mathf.Sin(m_angle);
 		}
         // Mirroring x sets the direction of travel.
         if(!m_antiClockwise)

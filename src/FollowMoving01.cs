@@ -66,12 +66,9 @@ public class FollowMoving01 : MonoBehaviour
     protected Vector3 m_followObjectStartPosition = Vector3.zero;
     #endregion
 
-    /// <summary>
-    /// Awake is empty, so SuperAwake does not run by itself; start positions stay zero until
-    /// ReloadPostion or SuperAwake is called.
-    /// </summary>
     void Awake()
     {
+        SuperAwake();
     }
     protected virtual void SuperAwake()
     {

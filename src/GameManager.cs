@@ -75,7 +75,7 @@ public class GameManager : MonoSingleton<GameManager>
             if (File.Exists(FileHelper.GetPathWithoutExtension(dest)))
             {
                 Debug.Log("==> File exist: " + dest);
-                yield break;
+                break;
             }
             
             dest = FileHelper.GetPathWithoutExtension(dest);
@@ -98,16 +98,16 @@ public class GameManager : MonoSingleton<GameManager>
             
         if (lang == SystemLanguage.ChineseSimplified || lang == SystemLanguage.Chinese || lang == SystemLanguage.ChineseTraditional)
         {
-            oldIapFile = Common.PATH + "/" + ResourcesManager.GAME_FOLDER + "/Store/Chinese/productInfo.plist";
+            oldIapFile = Common.PATH + "/" + ResourcesManager.GAME_FOLDER.ToLower() + "/Store/Chinese/productInfo.plist";
         }
         else
         {
-            oldIapFile = Common.PATH + "/" + ResourcesManager.GAME_FOLDER + "/Store/English/productInfo.plist";
+            oldIapFile = Common.PATH + "/" + ResourcesManager.GAME_FOLDER.ToLower() + "/Store/English/productInfo.plist";
         }
             
         if (WJUtils.GetChannelName() == "HUAWEI")
         {
-            oldIapFile = Common.PATH + "/" + ResourcesManager.GAME_FOLDER + "/Store/HUAWEI/productInfo.plist";
+            oldIapFile = Common.PATH + "/" + ResourcesManager.GAME_FOLDER.ToLower() + "/Store/HUAWEI/productInfo.plist";
         }
             
         Debug.Log("==> WJUtils.SyncIapPlist: " + oldIapFile);

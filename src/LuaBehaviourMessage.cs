@@ -160,7 +160,7 @@ internal class LuaTriggerBehaviour : LuaBehaviourMessageBase
     {
         if (luaOnTriggerStay != null)
         {
-            luaOnTriggerStay(mLuaBehaviour.returnScriptEnv, col);
+            luaOnTriggerStay(null, col);
         }
     }
     void OnTriggerExit(Collider col)

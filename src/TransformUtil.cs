@@ -97,8 +97,6 @@ public class TransformUtil : MonoBehaviour
         if(transform.localPosition != m_savedPostion)
             ret+=1;
 
-        // Compares local rotation, while SaveRotation stores world rotation, so under a rotated
-        // parent this can report a difference even when nothing moved.
         if(transform.localRotation != m_savedRotation)
             ret+=3;
 
@@ -111,8 +109,7 @@ public class TransformUtil : MonoBehaviour
 
     /// <summary>
     /// With t &lt;= 0 the transform snaps back at once. Otherwise position, scale and rotation each
-    /// tween for t one after another, so the full restore takes 3t. The callback is never invoked
-    /// here.
+    /// tween for t one after another, so the full restore takes 3t, and call runs at the end.
     /// </summary>
     public virtual void RestoreSavedTransform(float t=0f,bool depth = true,bool doKill = true, EventRestoreTransformFinish call=null)
     {
@@ -133,20 +130,25 @@ public class TransformUtil : MonoBehaviour
 
             s.Append(
                 this.transform.DOLocalMove(
-                    GameUtils.VectorMulVector1st(m_savedScale,m_savedPostion),
+                    m_savedPostion,
                     t,
                     false));
 
             s.Append(
-              this.transform.DOScale(GameUtils.VectorMulVector1st(m_savedScale,m_savedScale),t));
+              this.transform.DOScale(m_savedScale,t));
 
             s.Append(
-                this.transform.DOLocalRotate(GameUtils.VectorMulVector1st(m_savedScale,m_savedRotation.eulerAngles),t,RotateMode.Fast));
+                this.transform.DOLocalRotate(m_savedRotation.eulerAngles,t,RotateMode.Fast));
+            if(call != null)
+                s.OnComplete(() => call());
         }
 
         // Depth is restored at once, even when the transform is still tweening.
         if(depth)
             RestoreSavedDepth(this.gameObject);
+
+        if(t<=0 && call != null)
+            call();
     }
     public virtual void SavePosition()
     {
@@ -165,9 +167,7 @@ public class TransformUtil : MonoBehaviour
 
     public virtual void SaveRotation()
     {
-        
-        // Stores world rotation, unlike position and scale, which are local.
-        this.m_savedRotation =  this.transform.rotation;
+        this.m_savedRotation =  this.transform.localRotation;
     }
     public virtual void SaveRotation(Quaternion rotation)
     {
@@ -175,7 +175,7 @@ public class TransformUtil : MonoBehaviour
     }
     public virtual void RestoreSavedRotation()
     {
-        this.transform.rotation = this.m_savedRotation;
+        this.transform.localRotation = this.m_savedRotation;
     }
 
     public virtual void SaveScale()

@@ -132,9 +132,7 @@ public class Tween01 : MonoBehaviour
         if (m_ZRotationOpen)
         {
             Vector3 eulerAngles = m_OldEulerAngles;
-            // isZ is left false here, so with Rand the random branch does not update m_ZOffset and
-            // rotation direction keeps the value from the previous call.
-            eulerAngles.z = GetStartOffset(eulerAngles.z, m_ZRange.x, m_ZRange.y, m_ZstartOffset);
+            eulerAngles.z = GetStartOffset(eulerAngles.z, m_ZRange.x, m_ZRange.y, m_ZstartOffset, true);
             transform.localEulerAngles = eulerAngles;
         }
     }

@@ -112,13 +112,12 @@ public class Tween03 : MonoBehaviour
             lastOne = m_group1[m_group1.Length - 1];
         }
 
-        // Throws if m_group1 or m_group2 is null, despite the null checks above.
-        foreach (GameObject item1 in m_group1)
+        foreach (GameObject item1 in m_group1 ?? new GameObject[0])
         {
             PlayTween(item1, alpha1, t, item1 == lastOne);
         }
 
-        foreach (GameObject item2 in m_group2)
+        foreach (GameObject item2 in m_group2 ?? new GameObject[0])
         {
             PlayTween(item2, alpha2, t, item2 == lastOne);
         }

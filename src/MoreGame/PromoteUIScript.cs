@@ -133,16 +133,12 @@ namespace MoreGame
             p.offsetMax = Vector2.zero;
             p.offsetMin = Vector2.zero;
             MoreGameButton.gameObject.SetActive(true);
+            // The button's own click already opens the panel or DefaultURL; here it only hides.
             MoreGameButton.OnClick = () =>
             {
                 if (IsDataValid())
                 {
-                    StartCoroutine(OpenP2());
                     MoreGameButton.gameObject.SetActive(false);
-                }
-                else
-                {
-                    Application.OpenURL(MoreGameButton.DefaultURL);
                 }
             };
             P2.gameObject.SetActive(false);

@@ -271,8 +271,8 @@ namespace AssetBundleBrowser.AssetBundlePacker
                     }
 
                     dest = FileHelper.GetPathWithoutExtension(dest);
+                    // Written in the frame the pack turns ready, before GameManager syncs the plist.
                     FileHelper.WriteTextToFile(dest, text.text);
-                    yield return null;
                 }
             }
         }

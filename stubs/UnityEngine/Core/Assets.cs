@@ -61,6 +61,10 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            // Loaded assets go with the engine, so caches holding them load the files again.
+            foreach (List<WeakReference<Object>> refs in s_loaded.Values)
+                foreach (WeakReference<Object> w in refs)
+                    if (w.TryGetTarget(out Object o)) o.m_destroyed = true;
             s_loaded.Clear();
             s_found.Clear();
             s_resourceDirs = null;

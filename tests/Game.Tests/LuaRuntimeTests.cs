@@ -1,0 +1,159 @@
+using System.Collections;
+using AssetBundleBrowser.AssetBundlePacker;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using XLua;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>J3 main Lua runtime, J4 sub-game Lua runtime, J5 LuaUpdater.</summary>
+    public class LuaRuntimeTests : StandInTest
+    {
+        const string Container = "Assets/MainApp/LuaScripts/";
+        const string Framework = "Assets/BravaVanUnityContainerCore/XLua/LuaScripts/";
+
+        // CommonMain starts the record and counts Update calls; GameMain records its hooks.
+        const string CommonMain = "events = {'common'} frames = 0 function Update(dt, udt) frames = frames + 1 end";
+        const string GameMain = "GameMain = {} loads = (loads or 0) + 1 " +
+            "function GameMain.Start() table.insert(events, 'start') end " +
+            "function GameMain.OnLevelWasLoaded(n) table.insert(events, 'level:' .. n) end " +
+            "function GameMain.OnApplicationQuit() table.insert(events, 'quit') end";
+
+        static object Lua(LuaEnv env, string chunk) => env.DoString(chunk)[0];
+
+        [Fact]
+        public void MainRuntimeRunsCommonAndGameMainWithUpdateSceneAndQuitHooks()
+        {
+            WriteFile(Container + "CommonMain.lua.txt", CommonMain);
+            WriteFile(Container + "GameMain.lua.txt", GameMain);
+            LuaEnv env = XLuaManagerMain.Instance.GetLuaEnv();
+            StandIn.RunFor(0.05f);
+            Assert.Equal(3L, Lua(env, "return frames"));
+
+            SceneManager.LoadSceneAsync("Level1");
+            StandIn.Step();
+            StandIn.Step();
+            Application.Quit();
+            Assert.Equal("common,start,level:Level1,quit", Lua(env, "return table.concat(events, ',')"));
+        }
+
+        [Fact]
+        public void RestartGivesAFreshRuntimeAndReloadScriptRunsTheFileAgain()
+        {
+            WriteFile(Container + "CommonMain.lua.txt", CommonMain);
+            WriteFile(Container + "GameMain.lua.txt", GameMain);
+            XLuaManagerMain manager = XLuaManagerMain.Instance;
+            manager.SafeDoString("marker = 1");
+            manager.ReloadScript("GameMain");
+            Assert.Equal(2L, Lua(manager.GetLuaEnv(), "return loads"));
+
+            manager.Restart();
+            LuaEnv env = manager.GetLuaEnv();
+            Assert.Null(Lua(env, "return marker"));
+            Assert.Equal("common,start", Lua(env, "return table.concat(events, ',')"));
+            StandIn.Step();
+            Assert.Equal(1L, Lua(env, "return frames"));
+        }
+
+        [Fact]
+        public void MainLoaderTriesBarePathThenFrameworkThenContainer()
+        {
+            WriteFile(Framework + "Order.lua.txt", "return 'framework'");
+            WriteFile(Container + "Order.lua.txt", "return 'container'");
+            WriteFile(Container + "Only.lua.txt", "return 'container'");
+            WriteFile("Assets/Lib/Bare.lua.txt", "return 'bare'");
+            LuaEnv env = XLuaManagerMain.Instance.GetLuaEnv();
+            Assert.Equal("framework container bare",
+                Lua(env, "return require('Order') .. ' ' .. require('Only') .. ' ' .. require('Assets.Lib.Bare')"));
+        }
+
+        [Fact]
+        public void MainSafeDoStringLogsOnlyWhenAsked()
+        {
+            XLuaManagerMain manager = XLuaManagerMain.Instance;
+            manager.SafeDoString("error('quiet')");
+            Assert.DoesNotContain(StandIn.Logs, l => l.Contains("quiet"));
+            manager.SafeDoString("error('loud')", true);
+            Assert.Contains(StandIn.Logs, l => l.StartsWith("Error") && l.Contains("loud"));
+        }
+
+        [Fact]
+        public void SubGameRuntimeTakesItsFolderFromSettingsAndRestartsOnlyForAnotherFolder()
+        {
+            WriteFile("Assets/Game/Game001/LuaScripts/GameMain.lua.txt", "GameMain = {} function GameMain.Start() game = 'one' end");
+            WriteFile("Assets/Game/Game002/LuaScripts/GameMain.lua.txt", "GameMain = {} function GameMain.Start() game = 'two' end");
+            XLuaManager manager = XLuaManager.Instance;
+            Assert.Equal("Game001", ResourcesManager.GAME_FOLDER);
+            Assert.Equal("one", Lua(manager.GetLuaEnv(), "return game"));
+
+            LuaEnv first = manager.GetLuaEnv();
+            Run(manager.RestartGame());
+            Assert.Same(first, manager.GetLuaEnv());
+
+            ResourcesManager.SetGameFolderName("Game002");
+            AssetBundleSubGameManager.Instance.Launch("Game002");
+            Run(manager.RestartGame());
+            Assert.NotSame(first, manager.GetLuaEnv());
+            Assert.Equal("two", Lua(manager.GetLuaEnv(), "return game"));
+        }
+
+        [Fact]
+        public void SubGameErrorsAreLogged()
+        {
+            XLuaManager manager = XLuaManager.Instance;
+            manager.SafeDoString("error('boom')");
+            Assert.Contains(StandIn.Logs, l => l.StartsWith("Error") && l.Contains("boom"));
+            manager.SafeDoString("require('Missing')");
+            Assert.Contains(StandIn.Logs, l => l.StartsWith("Error") && l.Contains("Load lua script error with all paths:Missing.lua.txt"));
+        }
+
+        [Fact]
+        public void UpdaterCallsTheLuaGlobalsEachFrameUntilReleased()
+        {
+            var env = new LuaEnv();
+            env.DoString("calls = {} function Update(dt, udt) calls[#calls + 1] = string.format('u%.2f/%.2f', dt, udt) end " +
+                "function LateUpdate() calls[#calls + 1] = 'l' end function FixedUpdate(fdt) calls[#calls + 1] = string.format('f%.2f', fdt) end");
+            var updater = new GameObject("Updater").AddComponent<LuaUpdater>();
+            updater.OnInit(env);
+            StandIn.Step(0.03f);
+            Assert.Equal("f0.02,u0.03/0.03,l",
+                Lua(env, "return table.concat(calls, ',')"));
+
+            updater.OnDispose();
+            StandIn.Step(0.02f);
+            Assert.Equal(3L, Lua(env, "return #calls"));
+        }
+
+        [Fact]
+        public void UpdaterLogsALuaErrorAndKeepsCalling()
+        {
+            var env = new LuaEnv();
+            env.DoString("n = 0 function Update() n = n + 1 error('bad frame') end");
+            new GameObject("Updater").AddComponent<LuaUpdater>().OnInit(env);
+            StandIn.Step();
+            StandIn.Step();
+            Assert.Equal(2L, Lua(env, "return n"));
+            Assert.Equal(2, StandIn.Logs.FindAll(l => l.Contains("luaUpdate err") && l.Contains("bad frame")).Count);
+        }
+
+        // Runs a coroutine of the code on a host behaviour until it ends.
+        static void Run(IEnumerator routine)
+        {
+            bool done = false;
+            var host = new GameObject("Host").AddComponent<Host>();
+            host.StartCoroutine(Wrap(routine, () => done = true));
+            StepUntil(() => done);
+        }
+
+        static IEnumerator Wrap(IEnumerator routine, System.Action onDone)
+        {
+            yield return routine;
+            onDone();
+        }
+
+        class Host : MonoBehaviour
+        {
+        }
+    }
+}
