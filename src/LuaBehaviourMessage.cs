@@ -160,7 +160,7 @@ internal class LuaTriggerBehaviour : LuaBehaviourMessageBase
     {
         if (luaOnTriggerStay != null)
         {
-            luaOnTriggerStay(null, col);
+            luaOnTriggerStay(mLuaBehaviour.returnScriptEnv, col);
         }
     }
     void OnTriggerExit(Collider col)

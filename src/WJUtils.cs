@@ -262,7 +262,7 @@ public static class WJUtils
                 return;
             }
             m_waited += Time.deltaTime;
-            if (false)
+            if (m_waited < info.WaitTime)
             {
                 return;
             }

@@ -25,7 +25,6 @@ namespace Game.Tests
             public Dictionary<string, byte[]> Assets = new Dictionary<string, byte[]>();
         }
 
-        public override void Dispose() { if (typeof(BundleTest).Assembly.Location.Contains("build_T9")) File.AppendAllLines("/tmp/t9.log", new[] { "=====" }.Concat(StandIn.Logs)); base.Dispose(); }
         protected static byte[] Utf8(string text) => Encoding.UTF8.GetBytes(text);
 
         protected string Installed(string app, string file) => PathOf("Assets/StreamingAssets/" + app + "/" + file);
@@ -224,6 +223,8 @@ namespace Game.Tests
             StandIn.RunFor(0.4f);
             Assert.False(Held(res));
             game.LoadAsset<TextAsset>(SubText, false);
+            StandIn.RunFor(1.1f);
+            Assert.True(Held(res));
             game.UnloadAllAssetBundle(false);
             Assert.False(Held(res));
         }

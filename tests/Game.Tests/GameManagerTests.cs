@@ -44,9 +44,10 @@ namespace Game.Tests
         {
             WriteFile("Assets/MainApp/LuaScripts/CommonMain.lua.txt",
                 "LoadingSceneBase = {} function LoadingSceneBase:GotoScene(a, b, t) CS.UnityEngine.GameObject(a .. '|' .. b .. '|' .. t) end");
-            Assert.True(XLuaManagerMain.Instance.HasGameStart);
+            Assert.NotNull(XLuaManagerMain.Instance.GetLuaEnv());
             StartGame001();
             AssetBundleSubGameManager.Instance.FindAllAssetNames("game001_res");
+            Assert.True(Held(Installed("game001", "game001_res")));
             new GameObject("_LBLibrarySubGameUnity_");
             GameManager.Instance.QuitGame();
             StandIn.Step();

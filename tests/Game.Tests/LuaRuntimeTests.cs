@@ -79,7 +79,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SubGameRuntimeTakesItsFolderFromSettingsAndRestartsOnlyForAnotherFolder()
+        public void SubGameRuntimeTakesItsFolderFromSettingsAndRestartsOnlyForAnotherFolderOrAfterQuit()
         {
             WriteFile("Assets/Game/Game001/LuaScripts/GameMain.lua.txt", "GameMain = {} function GameMain.Start() game = 'one' end");
             WriteFile("Assets/Game/Game002/LuaScripts/GameMain.lua.txt", "GameMain = {} function GameMain.Start() game = 'two' end");
@@ -96,6 +96,11 @@ namespace Game.Tests
             Run(manager.RestartGame());
             Assert.NotSame(first, manager.GetLuaEnv());
             Assert.Equal("two", Lua(manager.GetLuaEnv(), "return game"));
+
+            LuaEnv second = manager.GetLuaEnv();
+            manager.QuitGame();
+            Run(manager.RestartGame());
+            Assert.NotSame(second, manager.GetLuaEnv());
         }
 
         [Fact]

@@ -18,6 +18,12 @@ namespace Game.Tests
             return results.Length > 0 ? results[0] : null;
         }
 
+        public override void Dispose()
+        {
+            base.Dispose();
+            env.Dispose();
+        }
+
         static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual);
 
         [Fact]

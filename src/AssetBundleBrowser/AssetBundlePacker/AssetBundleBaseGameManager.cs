@@ -230,8 +230,8 @@ namespace AssetBundleBrowser.AssetBundlePacker
 
 			if (string.IsNullOrEmpty(assetbundlename)) return false;
 			
-			// This only checks for the file on disk under "mainapp"; nothing is loaded.
-			string exist_path = Common.GetFileFullName(assetbundlename, "mainapp");
+			// This only checks for the file on disk in the manager's own folder; nothing is loaded.
+			string exist_path = Common.GetFileFullName(assetbundlename, this is AssetBundleSubGameManager ? (this as AssetBundleSubGameManager).GamePackName : "mainapp");
 			if (!File.Exists(exist_path)) return false;
 
 			return true;
