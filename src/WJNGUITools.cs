@@ -222,7 +222,7 @@ public class WJNGUITools
 		BoxCollider collider = obj.AddComponent<BoxCollider>();
 		// The collider uses the atlas sprite's native pixel size, which matches the widget after
 		// MakePixelPerfect.
-		collider.size = new Vector3((float)fSprite.height,(float)fSprite.width,0);
+		collider.size = new Vector3((float)fSprite.width,(float)fSprite.height,0);
 		obj.SetActive(true);
 
 		if (onClickTarget != null) {
