@@ -75,7 +75,7 @@ public class GameManager : MonoSingleton<GameManager>
             if (File.Exists(FileHelper.GetPathWithoutExtension(dest)))
             {
                 Debug.Log("==> File exist: " + dest);
-                break;
+                continue;
             }
             
             dest = FileHelper.GetPathWithoutExtension(dest);

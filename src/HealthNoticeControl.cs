@@ -24,7 +24,7 @@ public class HealthNoticeControl : MonoBehaviour {
 	void Awake () {
 		// Hidden unless the notice is enabled and the configured language is Chinese; Awake still
 		// finishes and sets the labels.
-		if (showHealthNotice == false || SettingReader.ScriptableObject.Language.ToString().ToLower() == "chinese") {
+		if (showHealthNotice == false || SettingReader.ScriptableObject.Language.ToString().ToLower() != "chinese") {
 			gameObject.SetActive(false);
 		}
 		if (showTorvilorGameCode) {

@@ -189,6 +189,7 @@ namespace Game.Tests
             Assert.Equal((0f, 0f, 1f), (top.alpha, child.alpha, hidden.alpha));
             Assert.False(root.activeSelf);
 
+            child.alpha = 0.5f;
             WJNGUITools.FadeInChildren(root, 0.5f);
             Assert.True(root.activeSelf);
             Assert.Equal(0f, child.alpha);
