@@ -74,12 +74,13 @@ namespace DG.Tweening
             object target, Func<T, T, float, T> lerp)
         {
             T start = default;
-            Tweener t = new Tweener();
-            t.duration = duration;
-            t.target = target;
-            t.startup = () => start = getter();
-            t.apply = (e, inc) => setter(lerp(start, endValue, e + inc));
-            return Add(t);
+            return Make(target, duration, () => start = getter(), (e, inc) => setter(lerp(start, endValue, e + inc)));
+        }
+
+        // startup reads the start values when the tween first plays; apply shows an eased fraction.
+        internal static Tweener Make(object target, float duration, Action startup, Action<float, int> apply)
+        {
+            return Add(new Tweener { target = target, duration = duration, startup = startup, apply = apply });
         }
 
         internal static T Add<T>(T t) where T : Tween

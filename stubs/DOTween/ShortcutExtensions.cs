@@ -55,22 +55,14 @@ namespace DG.Tweening
 
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
         {
-            return DOTween.Make(() => target.localPosition.x, x =>
-            {
-                Vector3 p = target.localPosition;
-                p.x = x;
-                target.localPosition = p;
-            }, endValue, duration, target, DOTween.Lerp);
+            return DOTween.Make(() => target.localPosition.x,
+                x => target.localPosition = new Vector3(x, target.localPosition.y, target.localPosition.z), endValue, duration, target, DOTween.Lerp);
         }
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
         {
-            return DOTween.Make(() => target.localPosition.y, y =>
-            {
-                Vector3 p = target.localPosition;
-                p.y = y;
-                target.localPosition = p;
-            }, endValue, duration, target, DOTween.Lerp);
+            return DOTween.Make(() => target.localPosition.y,
+                y => target.localPosition = new Vector3(target.localPosition.x, y, target.localPosition.z), endValue, duration, target, DOTween.Lerp);
         }
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
@@ -84,10 +76,7 @@ namespace DG.Tweening
         {
             Vector3 startEuler = Vector3.zero, change = Vector3.zero;
             Quaternion startRot = Quaternion.identity;
-            Tweener t = new Tweener();
-            t.duration = duration;
-            t.target = target;
-            t.startup = () =>
+            return DOTween.Make(target, duration, () =>
             {
                 startRot = target.localRotation;
                 startEuler = target.localEulerAngles;
@@ -96,8 +85,7 @@ namespace DG.Tweening
                     change = new Vector3(Short(endValue.x - startEuler.x), Short(endValue.y - startEuler.y), Short(endValue.z - startEuler.z));
                 else if (mode == RotateMode.FastBeyond360)
                     change = new Vector3(endValue.x - startEuler.x, endValue.y - startEuler.y, endValue.z - startEuler.z);
-            };
-            t.apply = (e, inc) =>
+            }, (e, inc) =>
             {
                 Vector3 d = Scale(change, e + inc);
                 if (mode == RotateMode.LocalAxisAdd)
@@ -106,8 +94,7 @@ namespace DG.Tweening
                     target.localRotation = Quaternion.Euler(d) * startRot;
                 else
                     target.localRotation = Quaternion.Euler(new Vector3(startEuler.x + d.x, startEuler.y + d.y, startEuler.z + d.z));
-            };
-            return DOTween.Add(t);
+            });
         }
 
         /// <summary>Rotates by byValue, adding each step's change to the current rotation, so
@@ -115,17 +102,12 @@ namespace DG.Tweening
         public static Tweener DOBlendableLocalRotateBy(this Transform target, Vector3 byValue, float duration, RotateMode mode = RotateMode.Fast)
         {
             float done = 0;
-            Tweener t = new Tweener();
-            t.duration = duration;
-            t.target = target;
-            t.startup = () => done = 0;
-            t.apply = (e, inc) =>
+            return DOTween.Make(target, duration, () => done = 0, (e, inc) =>
             {
                 Quaternion step = Quaternion.Euler(Scale(byValue, e + inc - done));
                 done = e + inc;
                 target.localRotation = mode == RotateMode.WorldAxisAdd ? step * target.localRotation : target.localRotation * step;
-            };
-            return DOTween.Add(t);
+            });
         }
 
         public static Sequence DOJump(this Transform target, Vector3 endValue, float jumpPower, int numJumps, float duration, bool snapping = false)
@@ -165,12 +147,8 @@ namespace DG.Tweening
 
         public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration)
         {
-            return DOTween.Make(() => target.anchoredPosition.y, y =>
-            {
-                Vector2 p = target.anchoredPosition;
-                p.y = y;
-                target.anchoredPosition = p;
-            }, endValue, duration, target, DOTween.Lerp);
+            return DOTween.Make(() => target.anchoredPosition.y,
+                y => target.anchoredPosition = new Vector2(target.anchoredPosition.x, y), endValue, duration, target, DOTween.Lerp);
         }
 
         public static Tweener DOFade(this Graphic target, float endValue, float duration)

@@ -10,7 +10,6 @@ public class UIScrollView : MonoBehaviour
     {
         Horizontal,
         Vertical,
-        Unrestricted,
     }
 
     public Movement movement = Movement.Horizontal;
@@ -36,16 +35,6 @@ public class UIScrollView : MonoBehaviour
         }
     }
 
-    bool canMoveHorizontally
-    {
-        get { return movement == Movement.Horizontal || movement == Movement.Unrestricted; }
-    }
-
-    bool canMoveVertically
-    {
-        get { return movement == Movement.Vertical || movement == Movement.Unrestricted; }
-    }
-
     // Moves the content so that its left edge (horizontal) or top edge (vertical) lines up
     // with the visible area's.
     public void ResetPosition()
@@ -56,11 +45,11 @@ public class UIScrollView : MonoBehaviour
             return;
         }
         Vector3 delta = Vector3.zero;
-        if (canMoveHorizontally)
+        if (movement == Movement.Horizontal)
         {
             delta.x = viewCenter.x - ViewWidth * 0.5f - min.x;
         }
-        if (canMoveVertically)
+        else
         {
             delta.y = viewCenter.y + ViewHeight * 0.5f - max.y;
         }
@@ -85,11 +74,11 @@ public class UIScrollView : MonoBehaviour
             return false;
         }
         Vector3 offset = Vector3.zero;
-        if (canMoveHorizontally)
+        if (movement == Movement.Horizontal)
         {
             offset.x = ConstrainOffset(min.x, max.x, viewCenter.x - ViewWidth * 0.5f, viewCenter.x + ViewWidth * 0.5f);
         }
-        if (canMoveVertically)
+        else
         {
             offset.y = ConstrainOffset(min.y, max.y, viewCenter.y - ViewHeight * 0.5f, viewCenter.y + ViewHeight * 0.5f);
         }

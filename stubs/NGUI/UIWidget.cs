@@ -19,14 +19,6 @@ public class UIWidget : MonoBehaviour
             color = c;
         }
     }
-
-    // Snaps the widget's local position to whole units; the subclasses first take their
-    // content's native size.
-    public virtual void MakePixelPerfect()
-    {
-        Vector3 p = transform.localPosition;
-        transform.localPosition = new Vector3((float)System.Math.Round(p.x), (float)System.Math.Round(p.y), p.z);
-    }
 }
 
 public class UILabel : UIWidget
@@ -45,7 +37,8 @@ public class UISprite : UIWidget
         return atlas != null ? atlas.GetSprite(spriteName) : null;
     }
 
-    public override void MakePixelPerfect()
+    // Takes the atlas sprite's native size and snaps the local position to whole units.
+    public void MakePixelPerfect()
     {
         UISpriteData sprite = GetAtlasSprite();
         if (sprite != null)
@@ -53,21 +46,12 @@ public class UISprite : UIWidget
             width = sprite.width;
             height = sprite.height;
         }
-        base.MakePixelPerfect();
+        Vector3 p = transform.localPosition;
+        transform.localPosition = new Vector3((float)System.Math.Round(p.x), (float)System.Math.Round(p.y), p.z);
     }
 }
 
 public class UITexture : UIWidget
 {
     public Texture mainTexture;
-
-    public override void MakePixelPerfect()
-    {
-        if (mainTexture != null)
-        {
-            width = mainTexture.width;
-            height = mainTexture.height;
-        }
-        base.MakePixelPerfect();
-    }
 }

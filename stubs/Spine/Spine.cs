@@ -47,7 +47,7 @@ namespace Spine.Unity
 
         // Builds the skeleton from skeletonDataAsset; an already built one is only rebuilt when
         // overwrite is true.
-        public virtual void Initialize(bool overwrite)
+        public void Initialize(bool overwrite)
         {
             if (valid && !overwrite)
             {

@@ -1,5 +1,5 @@
 // Stand-in for the app store's billing service: keeps the product ids it is given; every product
-// is unpaid unless a test itself marks it paid. Not any store SDK's code.
+// is unpaid. Not any store SDK's code.
 using System.Collections.Generic;
 
 namespace Store
@@ -7,7 +7,6 @@ namespace Store
     public static class StoreService
     {
         static readonly HashSet<string> products = new HashSet<string>();
-        static readonly HashSet<string> paid = new HashSet<string>();
         static readonly object gate = new object();
 
         // Adds the ids to the known products (the store's product list from the plist).
@@ -27,25 +26,16 @@ namespace Store
             get { lock (gate) { return new List<string>(products); } }
         }
 
-        // False unless a test called MarkPaidForTest with this id.
+        // Nothing is ever bought through the stand-in.
         public static bool IsPaid(string id)
         {
-            lock (gate) { return paid.Contains(id); }
+            return false;
         }
 
-        public static void MarkPaidForTest(string id)
-        {
-            lock (gate) { paid.Add(id); }
-        }
-
-        // Forgets every product and every paid mark.
+        // Forgets every product.
         public static void Reset()
         {
-            lock (gate)
-            {
-                products.Clear();
-                paid.Clear();
-            }
+            lock (gate) { products.Clear(); }
         }
     }
 }

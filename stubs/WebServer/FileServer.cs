@@ -13,7 +13,6 @@ namespace WebServer
     {
         readonly object logGate = new object();
         HttpListener listener;
-        Thread loop;
 
         public string Root { get; }
         // The port listened on; with 0 given, a free port chosen by Start.
@@ -49,8 +48,7 @@ namespace WebServer
                 Port = port;
                 break;
             }
-            loop = new Thread(Serve) { IsBackground = true, Name = "WebServer" };
-            loop.Start();
+            new Thread(Serve) { IsBackground = true, Name = "WebServer" }.Start();
         }
 
         public void Stop()
@@ -117,7 +115,6 @@ namespace WebServer
                 return;
             }
             byte[] data = File.ReadAllBytes(file);
-            response.ContentType = ContentType(file);
             response.ContentLength64 = data.Length;
             response.OutputStream.Write(data, 0, data.Length);
             response.Close();
@@ -140,20 +137,6 @@ namespace WebServer
                 return path + ".json";
             }
             return null;
-        }
-
-        static string ContentType(string file)
-        {
-            switch (Path.GetExtension(file).ToLowerInvariant())
-            {
-                case ".json": return "application/json";
-                case ".png": return "image/png";
-                case ".jpg":
-                case ".jpeg": return "image/jpeg";
-                case ".txt":
-                case ".log": return "text/plain";
-                default: return "application/octet-stream";
-            }
         }
     }
 }

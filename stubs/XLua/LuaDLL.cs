@@ -6,18 +6,12 @@ using LuaType = KeraLua.LuaType;
 
 namespace XLua
 {
+    // Lua's type codes, as lua_type returns them (only the ones the wraps test for).
     public enum LuaTypes
     {
-        LUA_TNONE = -1,
-        LUA_TNIL = 0,
         LUA_TBOOLEAN = 1,
-        LUA_TLIGHTUSERDATA = 2,
         LUA_TNUMBER = 3,
         LUA_TSTRING = 4,
-        LUA_TTABLE = 5,
-        LUA_TFUNCTION = 6,
-        LUA_TUSERDATA = 7,
-        LUA_TTHREAD = 8,
     }
 
     public enum GenFlag
@@ -33,22 +27,16 @@ namespace XLua
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
     public class LuaCallCSharpAttribute : Attribute
     {
-        public GenFlag Flag { get; }
-
         public LuaCallCSharpAttribute(GenFlag flag = GenFlag.No)
         {
-            Flag = flag;
         }
     }
 
     [AttributeUsage(AttributeTargets.Method)]
     public class MonoPInvokeCallbackAttribute : Attribute
     {
-        public Type Type { get; }
-
         public MonoPInvokeCallbackAttribute(Type type)
         {
-            Type = type;
         }
     }
 }

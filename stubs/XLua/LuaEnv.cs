@@ -26,6 +26,8 @@ namespace XLua
         internal bool disposed;
         readonly List<CustomLoader> loaders = new List<CustomLoader>();
         readonly LuaTable global;
+        // The helpers t[k] and t[k] = v, called in protected mode by LuaTable.Get and Set.
+        internal readonly LuaFunction getField, setField;
 
         public LuaEnv()
         {
@@ -36,6 +38,10 @@ namespace XLua
             translator.Init(Searcher);
             L.RawGetInteger(LuaRegistry.Index, (long)LuaRegistryIndex.Globals);
             global = new LuaTable(L.Ref(LuaRegistry.Index), this);
+            translator.PushHelper(L, "get");
+            getField = new LuaFunction(L.Ref(LuaRegistry.Index), this);
+            translator.PushHelper(L, "set");
+            setField = new LuaFunction(L.Ref(LuaRegistry.Index), this);
         }
 
         public LuaTable Global
@@ -54,7 +60,7 @@ namespace XLua
         {
             CheckAlive();
             int top = L.GetTop();
-            if (L.LoadBuffer(Utf8(chunk), chunkName) != LuaStatus.OK)
+            if (L.LoadBuffer(Encoding.UTF8.GetBytes(chunk), chunkName) != LuaStatus.OK)
                 throw translator.Error(L, top);
             if (env != null)
             {
@@ -124,32 +130,6 @@ namespace XLua
             return new object[] { value };
         }
 
-        internal object GetField(LuaTable table, object key, Type type)
-        {
-            CheckAlive();
-            int top = L.GetTop();
-            translator.PushHelper(L, "get");
-            table.Push(L);
-            translator.Push(L, key);
-            if (L.PCall(2, 1, 0) != LuaStatus.OK)
-                throw translator.Error(L, top);
-            object value = translator.ToObject(L, -1, type);
-            L.SetTop(top);
-            return value;
-        }
-
-        internal void SetField(LuaTable table, object key, object value)
-        {
-            CheckAlive();
-            int top = L.GetTop();
-            translator.PushHelper(L, "set");
-            table.Push(L);
-            translator.Push(L, key);
-            translator.Push(L, value);
-            if (L.PCall(3, 0, 0) != LuaStatus.OK)
-                throw translator.Error(L, top);
-        }
-
         // The searcher put in package.searchers before the file searchers: tries each loader.
         int Searcher(IntPtr ptr)
         {
@@ -161,27 +141,13 @@ namespace XLua
                 byte[] code = loader(ref path);
                 if (code == null)
                     continue;
-                if (s.LoadBuffer(StripBom(code), "@" + path) != LuaStatus.OK)
+                if (s.LoadBuffer(code, "@" + path) != LuaStatus.OK)
                     return LuaDLL.Lua.luaL_error(ptr, "error loading module '" + name + "' from " + path + ":\n\t" + ObjectTranslator.ErrorText(translator, s, -1));
                 s.PushString(path);
                 return 2;
             }
             s.PushString("\n\tno custom loader found '" + name + "'");
             return 1;
-        }
-
-        static byte[] Utf8(string chunk)
-        {
-            if (chunk.Length > 0 && chunk[0] == '\uFEFF')
-                chunk = chunk.Substring(1);
-            return Encoding.UTF8.GetBytes(chunk);
-        }
-
-        static byte[] StripBom(byte[] code)
-        {
-            if (code.Length >= 3 && code[0] == 0xEF && code[1] == 0xBB && code[2] == 0xBF)
-                return code.AsSpan(3).ToArray();
-            return code;
         }
     }
 
@@ -228,17 +194,18 @@ namespace XLua
 
         public TValue Get<TValue>(string key)
         {
-            return (TValue)luaEnv.GetField(this, key, typeof(TValue));
+            Get(key, out TValue value);
+            return value;
         }
 
         public void Get<TKey, TValue>(TKey key, out TValue value)
         {
-            value = (TValue)luaEnv.GetField(this, key, typeof(TValue));
+            value = (TValue)luaEnv.Call(luaEnv.getField, new object[] { this, key }, typeof(TValue))[0];
         }
 
         public void Set<TKey, TValue>(TKey key, TValue value)
         {
-            luaEnv.SetField(this, key, value);
+            luaEnv.Call(luaEnv.setField, new object[] { this, key, value }, typeof(void));
         }
 
         public void SetMetaTable(LuaTable metaTable)
@@ -249,11 +216,6 @@ namespace XLua
             metaTable.Push(s);
             s.SetMetaTable(-2);
             s.Pop(1);
-        }
-
-        public override string ToString()
-        {
-            return "table :" + luaReference;
         }
     }
 
@@ -266,11 +228,6 @@ namespace XLua
         public object[] Call(params object[] args)
         {
             return luaEnv.Call(this, args, null);
-        }
-
-        public override string ToString()
-        {
-            return "function :" + luaReference;
         }
     }
 

@@ -73,16 +73,19 @@ function H.index(methods, getters, resolve, base)
         return nil
     end
 end
-function H.newindex(setters, resolve, base)
+function H.newindex(setters, resolve, base, static)
     return function(obj, key, value)
         local f = setters[key]
         if f == nil and resolve ~= nil then
             f = resolve(key)
             if f ~= nil then setters[key] = f end
         end
-        if f ~= nil then return f(obj, value) end
+        if f ~= nil then
+            if static then return f(value) end
+            return f(obj, value)
+        end
         if base ~= nil then return base(obj, key, value) end
-        error('cannot set member ' .. tostring(key), 2)
+        error((static and 'cannot set static member ' or 'cannot set member ') .. tostring(key), 2)
     end
 end
 function H.clsindex(cls, getters, resolve)
@@ -93,17 +96,6 @@ function H.clsindex(cls, getters, resolve)
         if kind == 1 then rawset(cls, key, f) return f end
         if kind == 2 then getters[key] = f return f() end
         return nil
-    end
-end
-function H.clsnewindex(setters, resolve)
-    return function(t, key, value)
-        local f = setters[key]
-        if f == nil and resolve ~= nil then
-            f = resolve(key)
-            if f ~= nil then setters[key] = f end
-        end
-        if f ~= nil then return f(value) end
-        error('cannot set static member ' .. tostring(key), 2)
     end
 end
 function H.get(t, k) return t[k] end
@@ -130,7 +122,7 @@ return H
         internal readonly LuaEnv env;
         internal readonly KLua main;
         internal readonly IntPtr mainHandle;
-        int helpersRef, markRef, cacheRef, gcRef, eqRef, tostringRef;
+        int helpersRef, markRef, cacheRef, gcRef, eqRef;
 
         readonly List<object> objects = new List<object>();
         readonly Stack<int> freeIds = new Stack<int>();
@@ -166,7 +158,6 @@ return H
             cacheRef = s.Ref(LuaRegistry.Index);
             gcRef = RefFunction(s, Gc);
             eqRef = RefFunction(s, Eq);
-            tostringRef = RefFunction(s, ToStr);
             PushHelper(s, "ns");
             PushFunction(s, GetClass);
             s.PCall(1, 1, 0);
@@ -301,11 +292,6 @@ return H
         // ---- API the generated wraps and project code call ----
 
         public void Push(IntPtr L, object o)
-        {
-            Push(State(L), o);
-        }
-
-        public void PushAny(IntPtr L, object o)
         {
             Push(State(L), o);
         }
@@ -459,14 +445,6 @@ return H
             return 1;
         }
 
-        int ToStr(IntPtr L)
-        {
-            KLua s = State(L);
-            object o = GetCSObj(s, 1);
-            s.PushString(o == null ? "null" : o.ToString() ?? "");
-            return 1;
-        }
-
         // ---- reading ----
 
         internal object ToNatural(KLua s, int index)
@@ -528,8 +506,7 @@ return H
                     return t == typeof(bool);
                 case LuaType.Table:
                     return t == typeof(LuaTable) || t.IsArray || IsList(t)
-                        || (t.IsValueType && !t.IsPrimitive && !t.IsEnum)
-                        || (t == typeof(Type) && classPointers.ContainsKey(s.ToPointer(index)));
+                        || (t.IsValueType && !t.IsPrimitive && !t.IsEnum);
                 case LuaType.Function:
                     return t == typeof(LuaFunction) || typeof(Delegate).IsAssignableFrom(t);
                 case LuaType.UserData:
@@ -613,13 +590,11 @@ return H
             return d;
         }
 
-        // A Lua table as LuaTable, an array, a List<T>, a Type (class table) or a struct's fields.
+        // A Lua table as LuaTable, an array, a List<T> or a struct's fields.
         object TableTo(KLua s, int index, Type t)
         {
-            if (t == typeof(LuaTable) || t == typeof(object))
+            if (t == typeof(LuaTable))
                 return new LuaTable(MakeRef(s, index), env);
-            if (t == typeof(Type))
-                return classPointers.TryGetValue(s.ToPointer(index), out Type cls) ? cls : null;
             int n = s.RawLen(index);
             if (t.IsArray)
             {

@@ -13,15 +13,11 @@ namespace XLua
 {
     public static class Utils
     {
-        // Stack positions of the four tables that BeginObjectRegister / BeginClassRegister push.
-        public const int OBJ_META_IDX = -4;
+        // Stack positions of the tables that BeginObjectRegister / BeginClassRegister push.
         public const int METHOD_IDX = -3;
         public const int GETTER_IDX = -2;
         public const int SETTER_IDX = -1;
         public const int CLS_IDX = -4;
-        public const int CLS_META_IDX = -3;
-        public const int CLS_GETTER_IDX = -2;
-        public const int CLS_SETTER_IDX = -1;
 
         public static void BeginObjectRegister(Type type, IntPtr L, ObjectTranslator translator, int meta_count, int method_count,
             int getter_count, int setter_count, int type_id = -1)
@@ -61,7 +57,7 @@ namespace XLua
         {
             KLua s = translator.State(L);
             int cls = s.GetTop() - 3;
-            translator.FinishClass(s, type, cls, L2 => translator.ResolveStatic(type, L2, true), null);
+            translator.FinishClass(s, type, cls, L2 => translator.ResolveGet(type, L2, true, true), null);
         }
 
         public static void RegisterFunc(IntPtr L, int idx, string name, LuaDLL.lua_CSFunction func)
@@ -120,14 +116,7 @@ namespace XLua
             int meta = s.GetTop() + 1;
             for (int i = 0; i < 4; i++)
                 s.NewTable();
-            if (typeof(Delegate).IsAssignableFrom(type))
-            {
-                s.PushString("__call");
-                MethodInfo[] invoke = { type.GetMethod("Invoke") };
-                PushFunction(s, L => CallMethod(L, invoke, false));
-                s.RawSet(meta);
-            }
-            FinishObjectMeta(s, type, meta, L => ResolveGet(type, L), L => ResolveSet(type, L), false);
+            FinishObjectMeta(s, type, meta, L => ResolveGet(type, L, false, false), L => ResolveSet(type, L, false), false);
             s.SetTop(meta - 1);
             int cls = s.GetTop() + 1;
             for (int i = 0; i < 4; i++)
@@ -135,7 +124,7 @@ namespace XLua
             s.PushString("__call");
             PushFunction(s, L => Construct(type, L));
             s.RawSet(cls + 1);
-            FinishClass(s, type, cls, L => ResolveStatic(type, L, false), L => ResolveStaticSet(type, L));
+            FinishClass(s, type, cls, L => ResolveGet(type, L, true, false), L => ResolveSet(type, L, true));
         }
 
         static MethodInfo FindWrap(Type type)
@@ -179,7 +168,6 @@ namespace XLua
 
             SetIfAbsent(s, meta, "__gc", gcRef);
             SetIfAbsent(s, meta, "__eq", eqRef);
-            SetIfAbsent(s, meta, "__tostring", tostringRef);
             s.PushCopy(meta);
             metaPointers.Add(s.ToPointer(-1));
             typeMetas[type] = s.Ref(LuaRegistry.Index);
@@ -231,10 +219,12 @@ namespace XLua
             s.RawSet(cls + 1);
 
             s.PushString("__newindex");
-            PushHelper(s, "clsnewindex");
+            PushHelper(s, "newindex");
             s.PushCopy(cls + 3);
             PushOrNil(s, resolveSet);
-            s.PCall(2, 1, 0);
+            s.PushNil();
+            s.PushBoolean(true);
+            s.PCall(4, 1, 0);
             s.RawSet(cls + 1);
 
             s.PushCopy(cls + 1);
@@ -245,131 +235,89 @@ namespace XLua
             s.SetTop(cls - 1);
         }
 
-        // ---- reflection: resolve(key) returns (1, function) for a method or event, (2, getter) ----
+        // ---- reflection: resolve(key) returns (1, function or constant) or (2, getter) ----
 
-        int ResolveGet(Type type, IntPtr L)
+        // Object side (isStatic false) or class side; the class side always resolves nested types,
+        // its other statics only for a type without a wrap.
+        internal int ResolveGet(Type type, IntPtr L, bool isStatic, bool wrapped)
         {
             KLua s = State(L);
-            if (s.Type(1) != LuaType.String)
+            string key = Key(s);
+            if (key == null)
                 return 0;
-            string key = s.ToString(1, false);
-            MethodInfo[] methods = Order(type.GetMethods(InstanceFlags).Where(m => m.Name == key && !m.IsGenericMethodDefinition));
+            if (isStatic)
+            {
+                Type nested = type.GetNestedType(key, BindingFlags.Public);
+                if (nested != null)
+                {
+                    s.PushInteger(1);
+                    PushClass(s, nested);
+                    return 2;
+                }
+                if (wrapped)
+                    return 0;
+            }
+            BindingFlags flags = isStatic ? StaticFlags : InstanceFlags;
+            MethodInfo[] methods = Order(type.GetMethods(flags | BindingFlags.FlattenHierarchy).Where(m => m.Name == key && !m.IsGenericMethodDefinition));
             if (methods.Length > 0)
             {
                 s.PushInteger(1);
-                PushFunction(s, L2 => CallMethod(L2, methods, false));
+                PushFunction(s, L2 => CallMethod(L2, methods, isStatic));
                 return 2;
             }
-            EventInfo ev = type.GetEvent(key, InstanceFlags);
-            if (ev != null)
-            {
-                s.PushInteger(1);
-                PushFunction(s, L2 => EventOp(L2, ev));
-                return 2;
-            }
-            FieldInfo field = FindField(type, key, InstanceFlags);
-            if (field != null)
-            {
-                s.PushInteger(2);
-                PushFunction(s, L2 => { KLua st = State(L2); Push(st, field.GetValue(Receiver(st))); return 1; });
-                return 2;
-            }
-            PropertyInfo prop = FindProperty(type, key, InstanceFlags);
-            if (prop != null && prop.GetGetMethod() != null)
-            {
-                s.PushInteger(2);
-                PushFunction(s, L2 => { KLua st = State(L2); Push(st, prop.GetValue(Receiver(st))); return 1; });
-                return 2;
-            }
-            return 0;
-        }
-
-        int ResolveSet(Type type, IntPtr L)
-        {
-            KLua s = State(L);
-            if (s.Type(1) != LuaType.String)
-                return 0;
-            string key = s.ToString(1, false);
-            FieldInfo field = FindField(type, key, InstanceFlags);
-            if (field != null && !field.IsInitOnly && !field.IsLiteral)
-            {
-                PushFunction(s, L2 => { KLua st = State(L2); field.SetValue(Receiver(st), ToObject(st, 2, field.FieldType)); return 0; });
-                return 1;
-            }
-            PropertyInfo prop = FindProperty(type, key, InstanceFlags);
-            if (prop != null && prop.GetSetMethod() != null)
-            {
-                PushFunction(s, L2 => { KLua st = State(L2); prop.SetValue(Receiver(st), ToObject(st, 2, prop.PropertyType)); return 0; });
-                return 1;
-            }
-            return 0;
-        }
-
-        // Class side: nested types always; static members only for a type without a wrap.
-        internal int ResolveStatic(Type type, IntPtr L, bool wrapped)
-        {
-            KLua s = State(L);
-            if (s.Type(1) != LuaType.String)
-                return 0;
-            string key = s.ToString(1, false);
-            Type nested = type.GetNestedType(key, BindingFlags.Public);
-            if (nested != null)
-            {
-                s.PushInteger(1);
-                PushClass(s, nested);
-                return 2;
-            }
-            if (wrapped)
-                return 0;
-            MethodInfo[] methods = Order(type.GetMethods(StaticFlags | BindingFlags.FlattenHierarchy).Where(m => m.Name == key && !m.IsGenericMethodDefinition));
-            if (methods.Length > 0)
-            {
-                s.PushInteger(1);
-                PushFunction(s, L2 => CallMethod(L2, methods, true));
-                return 2;
-            }
-            FieldInfo field = FindField(type, key, StaticFlags);
+            FieldInfo field = FindField(type, key, flags);
             if (field != null && field.IsLiteral)
             {
                 s.PushInteger(1);
                 Push(s, field.GetValue(null));
                 return 2;
             }
-            if (field != null)
+            PropertyInfo prop = field == null ? FindProperty(type, key, flags) : null;
+            if (field == null && prop?.GetGetMethod() == null)
+                return 0;
+            s.PushInteger(2);
+            PushFunction(s, L2 =>
             {
-                s.PushInteger(2);
-                PushFunction(s, L2 => { Push(State(L2), field.GetValue(null)); return 1; });
-                return 2;
-            }
-            PropertyInfo prop = FindProperty(type, key, StaticFlags);
-            if (prop != null && prop.GetGetMethod() != null)
-            {
-                s.PushInteger(2);
-                PushFunction(s, L2 => { Push(State(L2), prop.GetValue(null)); return 1; });
-                return 2;
-            }
-            return 0;
+                KLua st = State(L2);
+                object target = isStatic ? null : Receiver(st);
+                Push(st, field != null ? field.GetValue(target) : prop.GetValue(target));
+                return 1;
+            });
+            return 2;
         }
 
-        int ResolveStaticSet(Type type, IntPtr L)
+        // A setter for a writable field or property; an object's setter takes (obj, value), a
+        // static one (value).
+        int ResolveSet(Type type, IntPtr L, bool isStatic)
         {
             KLua s = State(L);
-            if (s.Type(1) != LuaType.String)
+            string key = Key(s);
+            if (key == null)
                 return 0;
-            string key = s.ToString(1, false);
-            FieldInfo field = FindField(type, key, StaticFlags);
-            if (field != null && !field.IsInitOnly && !field.IsLiteral)
+            BindingFlags flags = isStatic ? StaticFlags : InstanceFlags;
+            int arg = isStatic ? 1 : 2;
+            FieldInfo field = FindField(type, key, flags);
+            if (field != null && (field.IsInitOnly || field.IsLiteral))
+                field = null;
+            PropertyInfo prop = field == null ? FindProperty(type, key, flags) : null;
+            if (field == null && prop?.GetSetMethod() == null)
+                return 0;
+            PushFunction(s, L2 =>
             {
-                PushFunction(s, L2 => { KLua st = State(L2); field.SetValue(null, ToObject(st, 1, field.FieldType)); return 0; });
-                return 1;
-            }
-            PropertyInfo prop = FindProperty(type, key, StaticFlags);
-            if (prop != null && prop.GetSetMethod() != null)
-            {
-                PushFunction(s, L2 => { KLua st = State(L2); prop.SetValue(null, ToObject(st, 1, prop.PropertyType)); return 0; });
-                return 1;
-            }
-            return 0;
+                KLua st = State(L2);
+                object target = isStatic ? null : Receiver(st);
+                if (field != null)
+                    field.SetValue(target, ToObject(st, arg, field.FieldType));
+                else
+                    prop.SetValue(target, ToObject(st, arg, prop.PropertyType));
+                return 0;
+            });
+            return 1;
+        }
+
+        static string Key(KLua s)
+        {
+            return s.Type(1) == LuaType.String ? s.ToString(1, false) : null;
         }
 
         object Receiver(KLua s)
@@ -466,21 +414,6 @@ namespace XLua
                 return 1;
             }
             return LuaDLL.Lua.luaL_error(L, "invalid arguments to " + type.Name + " constructor");
-        }
-
-        int EventOp(IntPtr L, EventInfo ev)
-        {
-            KLua s = State(L);
-            object target = Receiver(s);
-            Delegate handler = ToObject(s, 3, ev.EventHandlerType) as Delegate;
-            string op = s.Type(2) == LuaType.String ? s.ToString(2, false) : null;
-            if (handler == null || (op != "+" && op != "-"))
-                return LuaDLL.Lua.luaL_error(L, "invalid arguments to event " + ev.Name + ": use obj:" + ev.Name + "('+' or '-', function)");
-            if (op == "+")
-                ev.AddEventHandler(target, handler);
-            else
-                ev.RemoveEventHandler(target, handler);
-            return 0;
         }
 
         // Lua arguments first..top converted to the parameters, or null when they do not fit.

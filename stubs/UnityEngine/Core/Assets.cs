@@ -16,7 +16,6 @@ namespace UnityEngine
     {
         readonly byte[] m_bytes;
 
-        public TextAsset() : this("") { }
         public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { m_bytes = bytes; }
 
@@ -34,8 +33,6 @@ namespace UnityEngine
     /// <summary>Looks in every &lt;dataPath&gt;/**/Resources folder for &lt;path&gt;.&lt;any extension&gt;.</summary>
     public static class Resources
     {
-        public static Object Load(string path) => AssetFiles.LoadResource(path, typeof(Object));
-        public static Object Load(string path, Type systemTypeInstance) => AssetFiles.LoadResource(path, systemTypeInstance);
         public static T Load<T>(string path) where T : Object => (T)AssetFiles.LoadResource(path, typeof(T));
 
         /// <summary>The next load of the asset's file reads it again.</summary>
@@ -45,9 +42,7 @@ namespace UnityEngine
         public static AsyncOperation UnloadUnusedAssets()
         {
             GC.Collect();
-            var op = new AsyncOperation();
-            op.Complete();
-            return op;
+            return new AsyncOperation { isDone = true };
         }
     }
 
@@ -377,8 +372,5 @@ namespace UnityEditor
     {
         public static UnityEngine.Object LoadAssetAtPath(string assetPath, System.Type type) =>
             UnityEngine.AssetFiles.LoadProjectFile(assetPath, type);
-
-        public static T LoadAssetAtPath<T>(string assetPath) where T : UnityEngine.Object =>
-            (T)UnityEngine.AssetFiles.LoadProjectFile(assetPath, typeof(T));
     }
 }

@@ -100,13 +100,34 @@ namespace UnityEngine
             {
                 if (!(c is Behaviour b)) continue;
                 if (b is MonoBehaviour mb) StopCoroutines(mb, null);
-                if (b.m_onEnabled)
-                {
-                    b.m_onEnabled = false;
-                    Call(b, "OnDisable");
-                }
+                Disable(b);
             }
             foreach (Transform child in go.transform.m_children.ToArray()) Deactivate(child.gameObject);
+        }
+
+        /// <summary>After go's own active state or its parent changed: Activate or Deactivate as it turned.</summary>
+        internal static void ActiveChanged(GameObject go, bool was)
+        {
+            if (go.m_inert || go.m_destroyed) return;
+            bool now = go.activeInHierarchy;
+            if (now && !was) Activate(go);
+            else if (was && !now) Deactivate(go);
+        }
+
+        internal static void Disable(Behaviour b)
+        {
+            if (!b.m_onEnabled) return;
+            b.m_onEnabled = false;
+            Call(b, "OnDisable");
+        }
+
+        /// <summary>A hidden object kept across scenes, holding a runner of the engine's own.</summary>
+        internal static T HiddenRunner<T>(string name) where T : MonoBehaviour
+        {
+            var go = new GameObject(name);
+            go.hideFlags = HideFlags.HideAndDontSave;
+            Object.DontDestroyOnLoad(go);
+            return go.AddComponent<T>();
         }
 
         internal static void Broadcast(string name, object arg)
@@ -162,11 +183,7 @@ namespace UnityEngine
 
         static void TearDown(Behaviour b)
         {
-            if (b.m_onEnabled)
-            {
-                b.m_onEnabled = false;
-                Call(b, "OnDisable");
-            }
+            Disable(b);
             if (b.m_awoken)
             {
                 b.m_awoken = false;
@@ -188,11 +205,7 @@ namespace UnityEngine
             foreach (GameObject g in all) g.m_dying = true;
             foreach (GameObject g in all)
                 foreach (Component c in g.m_components.ToArray())
-                    if (c is Behaviour b && b.m_onEnabled)
-                    {
-                        b.m_onEnabled = false;
-                        Call(b, "OnDisable");
-                    }
+                    if (c is Behaviour b) Disable(b);
             foreach (GameObject g in all)
                 foreach (Component c in g.m_components.ToArray())
                     if (c is Behaviour b) TearDown(b);
@@ -451,32 +464,8 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        Action<AsyncOperation> m_completed;
-
         internal AsyncOperation() { }
 
         public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
-
-        /// <summary>Raised when done; a handler added after that runs at once, as Unity.</summary>
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone) value?.Invoke(this);
-                else m_completed += value;
-            }
-            remove => m_completed -= value;
-        }
-
-        internal void Complete()
-        {
-            if (isDone) return;
-            isDone = true;
-            progress = 1;
-            Action<AsyncOperation> handlers = m_completed;
-            m_completed = null;
-            handlers?.Invoke(this);
-        }
     }
 }

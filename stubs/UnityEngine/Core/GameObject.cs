@@ -17,13 +17,7 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
-
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool inert)
         {
@@ -33,7 +27,6 @@ namespace UnityEngine
             if (!inert) Engine.Roots.Add(this);
         }
 
-        public GameObject gameObject => this;
         public Transform transform => (Transform)m_components[0];
         public bool activeSelf => m_activeSelf;
 
@@ -52,10 +45,7 @@ namespace UnityEngine
             if (m_activeSelf == value) return;
             bool was = activeInHierarchy;
             m_activeSelf = value;
-            if (m_inert || m_destroyed) return;
-            bool now = activeInHierarchy;
-            if (now && !was) Engine.Activate(this);
-            else if (was && !now) Engine.Deactivate(this);
+            Engine.ActiveChanged(this, was);
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -65,8 +55,7 @@ namespace UnityEngine
             if (type == typeof(Transform)) return transform;
             if (type == typeof(RectTransform)) return transform as RectTransform ?? RectTransform.Replace(transform);
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type need in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (need != null && !need.IsAbstract && GetComponent(need) == null) AddComponent(need);
+                if (!r.m_Type0.IsAbstract && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             Component c = (Component)Activator.CreateInstance(type, true);
             c.m_gameObject = this;
             m_components.Add(c);
@@ -172,7 +161,6 @@ namespace UnityEngine
         public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
-        public void SendMessage(string methodName, object value) => m_gameObject.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -188,16 +176,8 @@ namespace UnityEngine
                 if (m_enabled == value) return;
                 m_enabled = value;
                 if (m_gameObject == null || m_gameObject.m_inert || m_destroyed) return;
-                if (value && m_awoken && !m_onEnabled && m_gameObject.activeInHierarchy)
-                {
-                    m_onEnabled = true;
-                    Engine.Call(this, "OnEnable");
-                }
-                else if (!value && m_onEnabled)
-                {
-                    m_onEnabled = false;
-                    Engine.Call(this, "OnDisable");
-                }
+                if (!value) Engine.Disable(this);
+                else if (m_awoken) Engine.AwakeAndEnable(this);
             }
         }
 

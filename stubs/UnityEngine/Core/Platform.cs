@@ -45,10 +45,8 @@ namespace UnityEngine
         public static string temporaryCachePath => persistentDataPath + "/Cache";
         public static bool isEditor => StandIn.IsEditor;
         public static bool isPlaying => true;
-        public static string version => StandIn.Version;
-        public static string identifier => StandIn.Identifier;
-        public static string companyName => StandIn.CompanyName;
-        public static string productName => StandIn.ProductName;
+        public static string version => "1.0";
+        public static string identifier => "com.DefaultCompany.Game";
         public static SystemLanguage systemLanguage => StandIn.Language;
 
         /// <summary>Records the address; nothing is opened.</summary>
@@ -169,15 +167,13 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : Attribute
     {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
+        public HeaderAttribute(string header) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class TooltipAttribute : Attribute
     {
-        public readonly string tooltip;
-        public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+        public TooltipAttribute(string tooltip) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -193,11 +189,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-            : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 
     [Flags]
@@ -270,7 +263,7 @@ namespace UnityEngine.SceneManagement
                         if (!go.m_dontDestroy) Engine.DestroyNow(go);
                 try
                 {
-                    load.op.Complete();
+                    load.op.isDone = true;
                     sceneLoaded?.Invoke(new Scene { m_name = load.name }, load.mode);
                 }
                 catch (Exception e)

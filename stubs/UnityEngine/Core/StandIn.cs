@@ -44,7 +44,7 @@ namespace UnityEngine
         {
             get => s_persistentDataPath ??= Path.GetFullPath(Env("UNITY_PERSISTENT_DATA_PATH") ??
                 Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config", "unity3d",
-                    CompanyName, ProductName));
+                    "DefaultCompany", "Game"));
             set => s_persistentDataPath = value == null ? null : Path.GetFullPath(value);
         }
 
@@ -102,11 +102,6 @@ namespace UnityEngine
             }
             set => s_webHosts = value;
         }
-
-        public static string Version { get; set; } = "1.0";
-        public static string Identifier { get; set; } = "com.DefaultCompany.Game";
-        public static string CompanyName { get; set; } = "DefaultCompany";
-        public static string ProductName { get; set; } = "Game";
 
         /// <summary>Runs one frame of dt seconds.</summary>
         public static void Step(float dt = 1f / 60f) => Engine.Step(dt);

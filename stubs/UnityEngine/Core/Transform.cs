@@ -78,11 +78,7 @@ namespace UnityEngine
 
         static Vector3 Inv(Vector3 s) => new Vector3(s.x == 0 ? 0 : 1 / s.x, s.y == 0 ? 0 : 1 / s.y, s.z == 0 ? 0 : 1 / s.z);
 
-        public Transform parent
-        {
-            get => m_parent;
-            set => SetParent(value, true);
-        }
+        public Transform parent => m_parent;
 
         public Transform root
         {
@@ -150,10 +146,7 @@ namespace UnityEngine
                 rotation = wr;
                 m_localScale = parent == null ? ws : Vector3.Scale(ws, Inv(parent.lossyScale));
             }
-            if (go.m_inert || go.m_destroyed) return;
-            bool now = go.activeInHierarchy;
-            if (now && !was) Engine.Activate(go);
-            else if (was && !now) Engine.Deactivate(go);
+            Engine.ActiveChanged(go, was);
         }
 
         internal void Attach(Transform parent)
@@ -198,7 +191,6 @@ namespace UnityEngine
         public Vector2 anchorMax { get => m_anchorMax; set => m_anchorMax = value; }
         public Vector2 anchoredPosition { get => m_anchoredPosition; set => m_anchoredPosition = value; }
         public Vector2 sizeDelta { get => m_sizeDelta; set => m_sizeDelta = value; }
-        public Vector2 pivot { get => m_pivot; set => m_pivot = value; }
 
         public Vector2 offsetMin
         {

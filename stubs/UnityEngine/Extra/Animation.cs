@@ -21,12 +21,6 @@ namespace UnityEngine
         // Unity computes the length from the curves; this stand-in has none, so it is set directly.
         public float length { get; set; }
 
-        public AnimationEvent[] events
-        {
-            get { return m_Events.ToArray(); }
-            set { m_Events.Clear(); m_Events.AddRange(value); }
-        }
-
         public void AddEvent(AnimationEvent evt)
         {
             m_Events.Add(evt);
@@ -64,14 +58,7 @@ namespace UnityEngine
         public AnimationClip clip { get; }
         public bool enabled { get; set; }
         public float time { get; set; }
-        public float speed { get; set; } = 1;
         public float length => clip.length;
-
-        public float normalizedTime
-        {
-            get { return length > 0 ? time / length : 0; }
-            set { time = value * length; }
-        }
 
         public static implicit operator bool(AnimationState state)
         {
@@ -94,9 +81,6 @@ namespace UnityEngine
                 list.Add(new AnimationState(m_Names[i], m_Clips[i]));
             return list;
         });
-
-        // The default clip, played by Play().
-        public AnimationClip clip { get; set; }
 
         public AnimationState this[string name] => m_States.Find(s => s.name == name);
 
@@ -121,11 +105,6 @@ namespace UnityEngine
         {
             AnimationState state = this[name];
             return state != null && state.enabled;
-        }
-
-        public bool Play()
-        {
-            return clip != null && Play(clip.name);
         }
 
         // Stops the other states; a state already playing goes on without rewinding, as in Unity.
@@ -181,7 +160,7 @@ namespace UnityEngine
                 if (!state.enabled)
                     continue;
                 float from = state.time;
-                float to = from + Time.deltaTime * state.speed;
+                float to = from + Time.deltaTime;
                 state.time = to;
                 state.clip.FireEvents(gameObject, from, to, () => this && state.enabled && state.time == to);
                 // A clip that reaches its end stops, unless a receiver moved or stopped it.
@@ -209,23 +188,13 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        readonly string m_Name;
-
-        internal AnimatorStateInfo(string name, float time, float length)
+        internal AnimatorStateInfo(float time, float length)
         {
-            m_Name = name;
-            this.length = length;
             normalizedTime = length > 0 ? time / length : 0;
         }
 
-        public float length { get; }
         // Whole part: completed passes; not clamped.
         public float normalizedTime { get; }
-
-        public bool IsName(string name)
-        {
-            return m_Name != null && (name == m_Name || name == "Base Layer." + m_Name);
-        }
     }
 
     public class Animator : Behaviour
@@ -294,7 +263,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             AnimationClip clip = Current;
-            return clip == null ? new AnimatorStateInfo() : new AnimatorStateInfo(clip.name, m_Time, clip.length);
+            return clip == null ? new AnimatorStateInfo() : new AnimatorStateInfo(m_Time, clip.length);
         }
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)

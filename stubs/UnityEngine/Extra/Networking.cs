@@ -51,7 +51,6 @@ namespace UnityEngine.Networking
     public class UploadHandler
     {
         public byte[] data { get; protected set; }
-        public string contentType { get; set; }
     }
 
     public class UploadHandlerRaw : UploadHandler
@@ -137,7 +136,7 @@ namespace UnityEngine.Networking
             if (uri == null || (!uri.IsFile && Route(uri) == null))
             {
                 Fail(uri == null ? "Malformed URL" : "Cannot resolve destination host");
-                op.Complete();
+                op.isDone = true;
                 return op;
             }
             if (timeout > 0)
@@ -182,7 +181,7 @@ namespace UnityEngine.Networking
                     if (body != null)
                     {
                         request.Content = new ByteArrayContent(body);
-                        request.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType ?? "application/octet-stream");
+                        request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/octet-stream");
                     }
                     foreach (var header in m_Headers)
                     {
@@ -263,13 +262,7 @@ namespace UnityEngine.Networking
 
         internal static void Watch(UnityWebRequestAsyncOperation op)
         {
-            if (s_Runner == null)
-            {
-                var go = new GameObject("[UnityWebRequest]");
-                go.hideFlags = HideFlags.HideAndDontSave;
-                DontDestroyOnLoad(go);
-                s_Runner = go.AddComponent<WebRequestRunner>();
-            }
+            if (s_Runner == null) s_Runner = Engine.HiddenRunner<WebRequestRunner>("[UnityWebRequest]");
             s_Pending.Add(op);
         }
 
@@ -280,7 +273,7 @@ namespace UnityEngine.Networking
                 if (!op.webRequest.isDone)
                     continue;
                 s_Pending.Remove(op);
-                op.Complete();
+                op.isDone = true;
             }
         }
     }

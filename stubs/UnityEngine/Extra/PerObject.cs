@@ -19,11 +19,5 @@ namespace UnityEngine
             }
             return m_Value;
         }
-
-        public void Set(Object owner, T value)
-        {
-            m_Value = value;
-            m_Owner = owner.GetInstanceID();
-        }
     }
 }

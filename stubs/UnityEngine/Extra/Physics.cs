@@ -20,7 +20,6 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
     }
 
@@ -61,7 +60,6 @@ namespace UnityEngine
 
         public Collider collider { get; }
         public GameObject gameObject => collider ? collider.gameObject : null;
-        public Transform transform => collider ? collider.transform : null;
     }
 
     public class Collision2D
@@ -73,7 +71,6 @@ namespace UnityEngine
 
         public Collider2D collider { get; }
         public GameObject gameObject => collider ? collider.gameObject : null;
-        public Transform transform => collider ? collider.transform : null;
     }
 
     public struct RaycastHit
@@ -81,7 +78,6 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
-        public Transform transform => collider ? collider.transform : null;
         public Vector2 textureCoord { get; set; }
     }
 

@@ -15,11 +15,6 @@ namespace UnityEngine.Events
             m_Calls.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            m_Calls.Remove(call);
-        }
-
         public void RemoveAllListeners()
         {
             m_Calls.Clear();
@@ -40,18 +35,11 @@ namespace UnityEngine.UI
     public class Graphic : MonoBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
-        [SerializeField] Material m_Material;
 
         public virtual Color color
         {
             get { return m_Color; }
             set { m_Color = value; }
-        }
-
-        public virtual Material material
-        {
-            get { return m_Material; }
-            set { m_Material = value; }
         }
 
         public RectTransform rectTransform => transform as RectTransform;
@@ -107,28 +95,17 @@ namespace UnityEngine.UI
         PerObject<ButtonClickedEvent> m_OnClick;
 
         // The listeners added at run time belong to this button only, also after Instantiate.
-        public ButtonClickedEvent onClick
-        {
-            get { return m_OnClick.Get(this, () => new ButtonClickedEvent()); }
-            set { m_OnClick.Set(this, value); }
-        }
+        public ButtonClickedEvent onClick => m_OnClick.Get(this, () => new ButtonClickedEvent());
     }
 
     public class CanvasScaler : MonoBehaviour
     {
         [SerializeField] float m_MatchWidthOrHeight;
-        [SerializeField] Vector2 m_ReferenceResolution = new Vector2(800, 600);
 
         public float matchWidthOrHeight
         {
             get { return m_MatchWidthOrHeight; }
             set { m_MatchWidthOrHeight = value; }
-        }
-
-        public Vector2 referenceResolution
-        {
-            get { return m_ReferenceResolution; }
-            set { m_ReferenceResolution = value; }
         }
     }
 }

@@ -76,11 +76,6 @@ namespace UnityEngine
             return m_Entries.Keys.FirstOrDefault(k => !k.EndsWith(".unity") && Path.GetFileNameWithoutExtension(k) == key);
         }
 
-        public Object LoadAsset(string name)
-        {
-            return LoadAsset(name, typeof(Object));
-        }
-
         // The same object is returned for the same asset and type while the bundle stays loaded.
         public Object LoadAsset(string name, Type type)
         {
@@ -103,11 +98,6 @@ namespace UnityEngine
             return LoadAsset(name, typeof(T)) as T;
         }
 
-        public AssetBundleRequest LoadAssetAsync(string name)
-        {
-            return LoadAssetAsync(name, typeof(Object));
-        }
-
         public AssetBundleRequest LoadAssetAsync<T>(string name)
         {
             return LoadAssetAsync(name, typeof(T));
@@ -117,13 +107,7 @@ namespace UnityEngine
         public AssetBundleRequest LoadAssetAsync(string name, Type type)
         {
             var request = new AssetBundleRequest();
-            if (s_Runner == null)
-            {
-                var go = new GameObject("[AssetBundleRequests]");
-                go.hideFlags = HideFlags.HideAndDontSave;
-                DontDestroyOnLoad(go);
-                s_Runner = go.AddComponent<BundleRunner>();
-            }
+            if (s_Runner == null) s_Runner = Engine.HiddenRunner<BundleRunner>("[AssetBundleRequests]");
             s_Runner.StartCoroutine(Finish(request, name, type));
             return request;
         }
@@ -132,7 +116,7 @@ namespace UnityEngine
         {
             yield return null;
             request.asset = LoadAsset(name, type);
-            request.Complete();
+            request.isDone = true;
         }
 
         // true also destroys the objects loaded from this bundle.

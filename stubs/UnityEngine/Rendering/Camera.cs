@@ -13,13 +13,11 @@ namespace UnityEngine
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public bool orthographic;
         public float orthographicSize = 5f;
         public float fieldOfView = 60f;
         public int cullingMask = -1;
         public RenderTexture targetTexture;
-        float m_Aspect;
 
         // Enabled cameras on active objects of the scene, in hierarchy order.
         static List<Camera> Live()
@@ -42,17 +40,6 @@ namespace UnityEngine
             get { return Live().OrderBy(c => c.depth).ToArray(); }
         }
 
-        // width / height of pixelRect unless set.
-        public float aspect
-        {
-            get
-            {
-                Rect p = pixelRect;
-                return m_Aspect > 0 ? m_Aspect : (p.height > 0 ? p.width / p.height : 1f);
-            }
-            set { m_Aspect = value; }
-        }
-
         public Rect pixelRect
         {
             get
@@ -63,11 +50,12 @@ namespace UnityEngine
             }
         }
 
-        // Half extents of the view at camera-space depth z.
+        // Half extents of the view at camera-space depth z; the aspect is pixelRect's.
         Vector2 HalfSize(float z)
         {
+            Rect p = pixelRect;
             float halfH = orthographic ? orthographicSize : z * Mathf.Tan(fieldOfView * Mathf.Deg2Rad * 0.5f);
-            return new Vector2(halfH * aspect, halfH);
+            return new Vector2(halfH * (p.height > 0 ? p.width / p.height : 1f), halfH);
         }
 
         // Screen pixels (y from the bottom); z is the distance in front of the camera.
@@ -89,13 +77,6 @@ namespace UnityEngine
             float vy = (position.y - p.y) / p.height;
             Vector3 local = new Vector3((vx - 0.5f) * 2f * half.x, (vy - 0.5f) * 2f * half.y, position.z);
             return transform.position + transform.rotation * local;
-        }
-
-        public Ray ScreenPointToRay(Vector3 pos)
-        {
-            Vector3 a = ScreenToWorldPoint(new Vector3(pos.x, pos.y, nearClipPlane));
-            Vector3 b = ScreenToWorldPoint(new Vector3(pos.x, pos.y, nearClipPlane + 1f));
-            return new Ray(a, (b - a).normalized);
         }
 
         // No geometry is drawn; a SolidColor camera clears its viewport of targetTexture.

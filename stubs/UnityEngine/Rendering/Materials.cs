@@ -112,18 +112,11 @@ namespace UnityEngine
         {
             m_Floats[name] = value;
         }
-
-        public float GetFloat(string name)
-        {
-            float f;
-            return m_Floats.TryGetValue(name, out f) ? f : 0f;
-        }
     }
 
     public class Renderer : Component
     {
         [SerializeField] Material[] m_Materials = new Material[0];
-        public bool enabled { get; set; } = true;
 
         public Material sharedMaterial
         {
@@ -137,11 +130,7 @@ namespace UnityEngine
             }
         }
 
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])m_Materials.Clone(); }
-            set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; }
-        }
+        public Material[] sharedMaterials => (Material[])m_Materials.Clone();
 
         // The first material, made this renderer's own copy on first access (Unity's instancing).
         public Material material
@@ -154,20 +143,6 @@ namespace UnityEngine
                 m_Materials = mats;
                 return mats[0];
             }
-            set { sharedMaterial = value; }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                var mats = (Material[])m_Materials.Clone();
-                for (int i = 0; i < mats.Length; i++)
-                    if (mats[i] != null) mats[i] = Own(mats[i]);
-                m_Materials = mats;
-                return (Material[])mats.Clone();
-            }
-            set { sharedMaterials = value; }
         }
 
         Material Own(Material m)
@@ -191,6 +166,5 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = new Color(1, 1, 1, 1);
     }
 }

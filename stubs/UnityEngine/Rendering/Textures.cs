@@ -26,15 +26,12 @@ namespace UnityEngine
         internal Color32[] m_Uploaded;
         static Texture2D s_White;
 
-        public TextureFormat format { get; private set; }
-
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
         {
         }
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
-            format = textureFormat;
             SetSize(width, height);
         }
 
@@ -162,9 +159,6 @@ namespace UnityEngine
         static RenderTexture s_Active;
         Color32[] m_Buffer;
 
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
-
         static RenderTexture()
         {
             StandIn.OnReset += () => s_Active = null;
@@ -178,8 +172,6 @@ namespace UnityEngine
         {
             m_Width = width;
             m_Height = height;
-            this.depth = depth;
-            this.format = format;
         }
 
         public static RenderTexture active
