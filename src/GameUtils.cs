@@ -55,11 +55,7 @@ public static class GameUtils
     /// </summary>
     public static void SetAlpha(GameObject go, float alpha)
     {
-        UIWidget widget = go.GetComponent<UIWidget>();
-        if (widget != null)
-        {
-            widget.alpha = alpha;
-        }
+        go.GetComponent<UIWidget>().alpha = alpha;
     }
 
     /// <summary>

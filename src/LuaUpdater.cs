@@ -26,7 +26,6 @@ public class LuaUpdater : MonoBehaviour
     /// </summary>
     public void Restart(LuaEnv luaEnv)
     {
-        OnDispose();
         OnInit(luaEnv);
     }
 

@@ -49,18 +49,9 @@ public class Parabola : MonoBehaviour
     /// </summary>
     public void Run(bool isReverse = false)
     {
-        List<Vector3> points = new List<Vector3>();
-        if (mControlGameObjectArray != null && mControlGameObjectArray.Count > 0)
-        {
-            foreach (GameObject go in mControlGameObjectArray)
-            {
-                points.Add(go.transform.position);
-            }
-        }
-        else if (mContolPointArray != null)
-        {
-            points.AddRange(mContolPointArray);
-        }
+        List<Vector3> points = mControlGameObjectArray.Count > 0
+            ? mControlGameObjectArray.ConvertAll(go => go.transform.position)
+            : new List<Vector3>(mContolPointArray);
         Play(points, isReverse);
     }
 
@@ -101,13 +92,9 @@ public class Parabola : MonoBehaviour
     /// </summary>
     public float GetMovePercentage()
     {
-        if (m_path == null)
-        {
-            return 0f;
-        }
         if (m_segmentCount == 0)
         {
-            return m_isRunning ? 0f : 1f;
+            return m_path == null ? 0f : 1f;
         }
         return m_progress / m_segmentCount;
     }
@@ -117,22 +104,16 @@ public class Parabola : MonoBehaviour
     /// </summary>
     public static List<Vector3> DrawPathHelper(Vector3[] vecArray, int smoothAmount = 20)
     {
-        List<Vector3> path = new List<Vector3>();
         int count = vecArray.Length;
-        if (count == 0)
+        if (count < 2)
         {
-            return path;
+            return new List<Vector3>(vecArray);
         }
-        if (count == 1)
-        {
-            path.Add(vecArray[0]);
-            return path;
-        }
+        List<Vector3> path = new List<Vector3>();
         int segments = count - 1;
-        int steps = Math.Max(smoothAmount, 1);
-        for (int i = 0; i <= steps; i++)
+        for (int i = 0; i <= smoothAmount; i++)
         {
-            float t = (float)i / steps * segments;
+            float t = (float)i / smoothAmount * segments;
             int seg = Math.Min((int)t, segments - 1);
             float u = t - seg;
             Vector3 p0 = vecArray[Math.Max(seg - 1, 0)];
@@ -159,7 +140,7 @@ public class Parabola : MonoBehaviour
             points.Reverse();
         }
         m_segmentCount = Math.Max(points.Count - 1, 0);
-        m_samplesPerSegment = Math.Max(mSmoothAmountScale, 1);
+        m_samplesPerSegment = mSmoothAmountScale;
         m_path = DrawPathHelper(points.ToArray(), m_segmentCount * m_samplesPerSegment);
         m_elapsed = 0f;
         m_isRunning = true;

@@ -144,17 +144,8 @@ public static class WJUtils
     /// </summary>
     public static GameObject InstantiatePrefab(string resourcePath, GameObject parent)
     {
-        GameObject prefab = Resources.Load<GameObject>(resourcePath);
-        if (prefab == null)
-        {
-            Debug.LogError("InstantiatePrefab: no prefab at " + resourcePath);
-            return null;
-        }
-        GameObject go = GameObject.Instantiate(prefab);
-        if (parent != null)
-        {
-            go.transform.SetParent(parent.transform, false);
-        }
+        GameObject go = GameObject.Instantiate(Resources.Load<GameObject>(resourcePath));
+        go.transform.SetParent(parent.transform, false);
         return go;
     }
     #endregion
@@ -163,7 +154,7 @@ public static class WJUtils
     public static RenderTexture s_lastCSRender;
     public static Texture2D s_lastCSTexture;
     /// <summary>
-    /// 最近一次截屏来自的文件名; 由摄像机截屏时为 null
+    /// 最近一次截屏来自的文件名; 截屏都来自摄像机，故为 null
     /// </summary>
     public static string s_lastCSFromFileName;
 
@@ -206,7 +197,6 @@ public static class WJUtils
         s_lastCSTexture.ReadPixels(new Rect(0, 0, width, height), 0, 0);
         s_lastCSTexture.Apply();
         RenderTexture.active = oldActive;
-        s_lastCSFromFileName = null;
         return s_lastCSTexture;
     }
     #endregion
@@ -269,17 +259,12 @@ public static class WJUtils
             m_waited = 0f;
 
             Texture2D texture = CaptureScreen();
-            if (info.CurWatermarkTemp != null)
-            {
-                info.CurWatermarkTemp.SetActive(false);
-            }
+            info.CurWatermarkTemp.SetActive(false);
             UICamera.mainCamera.depth = info.UICameraDepth;
             info.NeedAppendWatermark = false;
-            EventAppendWatermarkOver callback = info.OnAppendWatermarkOver;
-            info.OnAppendWatermarkOver = null;
-            if (callback != null)
+            if (info.OnAppendWatermarkOver != null)
             {
-                callback(texture);
+                info.OnAppendWatermarkOver(texture);
             }
         }
     }

@@ -9,9 +9,7 @@ namespace TORVILOR
         /// </summary>
         public static string GetPathWithoutExtension(string path)
         {
-            int dot = path.LastIndexOf('.');
-            int slash = System.Math.Max(path.LastIndexOf('/'), path.LastIndexOf('\\'));
-            return dot > slash ? path.Substring(0, dot) : path;
+            return Path.ChangeExtension(path, null);
         }
 
         /// <summary>
@@ -19,7 +17,7 @@ namespace TORVILOR
         /// </summary>
         public static void WriteTextToFile(string path, string text)
         {
-            CreateFolderOf(path);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, text);
         }
 
@@ -30,15 +28,8 @@ namespace TORVILOR
         public static void SyncCopyStreamingAssetsToFile(string src, string dest)
         {
             if (!File.Exists(src)) return;
-            CreateFolderOf(dest);
+            Directory.CreateDirectory(Path.GetDirectoryName(dest));
             File.Copy(src, dest, true);
-        }
-
-        private static void CreateFolderOf(string path)
-        {
-            string directory = Path.GetDirectoryName(path);
-            if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
-                Directory.CreateDirectory(directory);
         }
     }
 }

@@ -19,10 +19,7 @@ namespace TORVILOR
                 // A missing (or destroyed) asset is looked up again on the next read.
                 if (m_ScriptableObject == null)
                 {
-                    string assetName = new READER_T().AssetName;
-                    m_ScriptableObject = Resources.Load<ASSET_T>(assetName);
-                    if (m_ScriptableObject == null)
-                        Debug.LogError("Can't load ScriptableObject from Resources: " + assetName);
+                    m_ScriptableObject = Resources.Load<ASSET_T>(new READER_T().AssetName);
                 }
                 return m_ScriptableObject;
             }

@@ -201,6 +201,7 @@ namespace Game.Tests
             Assert.True(main.IsAssetExist(MainText));
             Assert.False(main.IsAssetExist(SubText));
             Assert.True(game.IsAssetExist(SubText));
+            Assert.True(game.IsExist("game001_res"));
             Assert.False(game.IsExist("game001_extra"));
             Assert.True(game.IsSceneExist("Game001_TestScene"));
             Assert.False(game.IsSceneExist("Game002_TestScene"));

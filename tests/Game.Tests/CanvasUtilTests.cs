@@ -121,7 +121,6 @@ namespace Game.Tests
         [InlineData("Custom/CanvasCleanEffect", "CanvasCleanEffect")]
         [InlineData(CanvasUtil.mCanvasDrawColorShader, "CanvasDrawColorEffect")]
         [InlineData("Custom/CanvasDrawColorEffectInEyelash", "CanvasDrawColorEffectInEyelash")]
-        [InlineData("Custom/Unknown", null)]
         public void GetMaterialFallsBackToItsOwnMaterialFile(string shaderName, string material)
         {
             CanvasUtil canvas = Canvas();

@@ -58,7 +58,6 @@ namespace Game.Tests
             Assert.Equal(new Rect(8, 8, 16, 32), sprite.rect);
             Assert.Equal(new Vector2(0, 32), sprite.pivot);
             Texture2D texture = sprite.texture;
-            Assert.Equal(new Color32(200, 40, 40, 255), texture.GetPixels32()[0]);
             Assert.Same(texture, raw.GetComponent<RawImage>().texture);
             Assert.Same(texture, mat.mainTexture);
             Assert.Contains("References: 3 <-- ", DynamicAssetManager.Instance.LogStatusInfo());

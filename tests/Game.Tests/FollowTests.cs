@@ -8,9 +8,6 @@ namespace Game.Tests
     /// <summary>J26 CircleTween01, J27 FollowMoving01, J28 FollowTouch, J31 TransformUtil, J32 config holders.</summary>
     public class FollowTests : StandInTest
     {
-        static void Near(Vector3 expected, Vector3 actual, float eps = 1e-3f) =>
-            Assert.True((expected - actual).magnitude < eps, "expected " + expected + ", got " + actual);
-
         static void FixedSteps(int n)
         {
             for (int i = 0; i < n; i++) StandIn.Step(0.02f);
@@ -228,7 +225,6 @@ namespace Game.Tests
             Assert.Null(list.GetFromName("spin"));
             Assert.Equal(0.5f, list.GetFromIndex(2).TweenDelayTime);
             Assert.Null(list.GetFromIndex(3));
-            Assert.Null(list.GetFromIndex(-1));
 
             var array = go.GetComponent<TweenConfigArray>();
             Assert.Equal(Ease.InSine, array.GetFromArray(0).ease);

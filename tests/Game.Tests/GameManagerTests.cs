@@ -57,7 +57,7 @@ namespace Game.Tests
             Assert.False(Held(Installed("game001", "game001_res")));
         }
 
-        // J15: the main app's plists are copied once, and synced on every run.
+        // J15: the main app's plists are copied when missing, and synced on every run.
         [Fact]
         public void MainAppStoreSyncCopiesAndSyncsEachRun()
         {
@@ -67,6 +67,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "en.unlock" }, Store.StoreService.Products);
             Assert.Contains("hw.unlock", File.ReadAllText(PathOf("persistent/mainapp/Store/HUAWEI/productInfo.plist")));
             Store.StoreService.Reset();
+            File.Delete(PathOf("persistent/mainapp/Store/English/productInfo.plist"));
             GameManager.Instance.DoMainAppIAPDataSync();
             StandIn.RunFor(0.1f);
             Assert.Equal(new[] { "en.unlock" }, Store.StoreService.Products);

@@ -37,9 +37,6 @@ namespace Game.Tests
             return go;
         }
 
-        static void Near(Vector3 expected, Vector3 actual) =>
-            Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + ", got " + actual);
-
         [Fact]
         public void CircleTipShowsOnTipsObjectAfterIntervalAndHidesAtItsClipsEnd()
         {

@@ -1,4 +1,3 @@
-using System.Collections;
 using AssetBundleBrowser.AssetBundlePacker;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -140,25 +139,6 @@ namespace Game.Tests
             StandIn.Step();
             Assert.Equal(2L, Lua(env, "return n"));
             Assert.Equal(2, StandIn.Logs.FindAll(l => l.Contains("luaUpdate err") && l.Contains("bad frame")).Count);
-        }
-
-        // Runs a coroutine of the code on a host behaviour until it ends.
-        static void Run(IEnumerator routine)
-        {
-            bool done = false;
-            var host = new GameObject("Host").AddComponent<Host>();
-            host.StartCoroutine(Wrap(routine, () => done = true));
-            StepUntil(() => done);
-        }
-
-        static IEnumerator Wrap(IEnumerator routine, System.Action onDone)
-        {
-            yield return routine;
-            onDone();
-        }
-
-        class Host : MonoBehaviour
-        {
         }
     }
 }

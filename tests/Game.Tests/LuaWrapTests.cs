@@ -24,29 +24,20 @@ namespace Game.Tests
             env.Dispose();
         }
 
-        static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 1e-3f, expected + " != " + actual);
-
+        // J8: the generated wraps reached from Lua: enum values and __CastFrom, fields and methods.
         [Fact]
-        public void AnchorTypeValuesAndCastFromNumberAndName()
+        public void WrapsReachEnumsFieldsAndMethodsFromLua()
         {
             Assert.Equal(AnchorType.TopRight, Lua("return CS.AnchorType.TopRight"));
             Assert.Equal(true, Lua("return CS.AnchorType.__CastFrom(3) == CS.AnchorType.Center and CS.AnchorType.__CastFrom('TopLeft') == CS.AnchorType.TopLeft"));
             var error = Assert.Throws<LuaException>(() => Lua("return CS.AnchorType.__CastFrom('Middle')"));
             Assert.Contains("invalid string for AnchorType!", error.Message);
-        }
 
-        [Fact]
-        public void FollowTouchMovesItsObjectOnATouchFromLua()
-        {
             var touch = new GameObject("Finger").AddComponent<FollowTouch>();
             // Mul1st with spring 10 and increment 0.3: 40 units away are steps 10, 13 and 16.9.
             Lua("touch.m_tweenMove = false touch:DoTouch(CS.UnityEngine.Vector3(40, -5, 0), CS.FollowTouch.TouchType.Moving)", ("touch", touch));
             Near(new Vector3(3, 0, 0), touch.transform.localPosition);
-        }
 
-        [Fact]
-        public void MoreGameButtonFieldsAndHideFromLua()
-        {
             var button = new GameObject("More").AddComponent<MoreGameButtonScript>();
             button.zh = new GameObject("zh").AddComponent<RawImage>();
             Assert.Equal(true, Lua("btn.DefaultURL = 'https://games.example/more' return btn.zh.name == 'zh' and btn:Hide() == btn", ("btn", button)));

@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -10,32 +9,10 @@ namespace Game.Tests
 {
     public class MainAppDataTests : StandInTest
     {
-        readonly WebServer.FileServer server;
-
         public MainAppDataTests()
         {
-            Directory.CreateDirectory(PathOf("web"));
-            server = new WebServer.FileServer(PathOf("web"));
-            server.Start();
-            StandIn.WebHosts["collection.example"] = StandIn.WebHosts["cdn.example"] = "127.0.0.1:" + server.Port;
+            ServeWeb("collection.example", "cdn.example");
             SummaryModel.isLoadFinish = false;
-        }
-
-        public override void Dispose()
-        {
-            server.Stop();
-            base.Dispose();
-        }
-
-        string[] Log() => File.Exists(PathOf("web/requests.log")) ? File.ReadAllLines(PathOf("web/requests.log")) : new string[0];
-
-        // Runs a coroutine on GameManager, as the app does, to its end.
-        static void Run(IEnumerator routine)
-        {
-            bool done = false;
-            IEnumerator Wrap() { yield return routine; done = true; }
-            GameManager.Instance.StartCoroutine(Wrap());
-            StepUntil(() => done);
         }
 
         [Fact]
@@ -49,7 +26,7 @@ namespace Game.Tests
             Assert.Equal("2.0", summary.appver);
             Assert.Equal(2, summary.gameconfig["Game001"].icon.version);
             Assert.Equal(json, PlayerPrefs.GetString("summaryJson"));
-            Assert.Equal("GET /summary?p=android&a=mainapp&lang=english&channel=GooglePlay&v=1.0&t=0", Log().Single().Split(" sign=")[0]);
+            Assert.Equal("GET /summary?p=android&a=mainapp&lang=english&channel=GooglePlay&v=1.0&t=0", Requests().Single().Split(" sign=")[0]);
         }
 
         [Theory]
@@ -72,7 +49,7 @@ namespace Game.Tests
             Assert.True(SummaryModel.isLoadFinish);
             Assert.Equal(expected, GameManager.Instance.SummaryInfo?.appver);
             if (expected != null) Assert.Equal("{\"appver\":\"cached\"}", PlayerPrefs.GetString("summaryJson"));
-            Assert.Equal(singleGameApp ? 0 : 1, Log().Length);
+            Assert.Equal(singleGameApp ? 0 : 1, Requests().Length);
         }
 
         static SummaryModel Summary(long icon, long pic, int banner) => new SummaryModel
@@ -110,12 +87,12 @@ namespace Game.Tests
             Assert.Equal(new[] { "icon 2", "pic ad.png 0" }, calls);
             Assert.Equal(70, info.GetIcon().width);
             Assert.True(File.Exists(PathOf("persistent/AdPic/Game001/ad.png")));
-            Assert.Equal(2, Log().Length); // the video is not fetched
+            Assert.Equal(2, Requests().Length); // the video is not fetched
 
             // The same versions again: nothing fetched; a newer icon: fetched; a missing one: failed.
             Run(info.DownloadIcon());
             Run(info.DownloadAdPic());
-            Assert.Equal(2, Log().Length);
+            Assert.Equal(2, Requests().Length);
             GameManager.Instance.SummaryInfo = Summary(3, 1, 1);
             Run(info.DownloadIcon());
             Assert.Equal(72, info.GetIcon().width);
@@ -142,7 +119,7 @@ namespace Game.Tests
             Run(local.DownloadBanner());
             Run(local.DownloadBanner());
             Assert.Equal(1, banners);
-            Assert.Equal(2, Log().Length);
+            Assert.Equal(2, Requests().Length);
 
             LocalGameStateInfo loaded = LocalGameStateInfo.Load();
             Assert.Equal(1, loaded.GetBannerInfo("Game001").version);

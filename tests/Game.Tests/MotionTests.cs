@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -17,11 +16,16 @@ namespace Game.Tests
             return animation;
         }
 
-        static Animator AnimatorOn(GameObject go)
+        // An animator with one 0.25 s clip, looped three times by AnimatorControl01.
+        static AnimatorControl01 Looper(out Animator animator)
         {
-            var animator = go.AddComponent<Animator>();
+            var go = new GameObject("Hero");
+            animator = go.AddComponent<Animator>();
             animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { Clip("Idle", 0.25f) } };
-            return animator;
+            var control = go.AddComponent<AnimatorControl01>();
+            control.m_activePlay = true;
+            control.m_loopTime = 3;
+            return control;
         }
 
         static UIWidget Widget(string name) => new GameObject(name).AddComponent<UIWidget>();
@@ -84,11 +88,7 @@ namespace Game.Tests
         [Fact]
         public void AnimatorControl01LoopsThenRaisesAllFinishResetsAndStops()
         {
-            var go = new GameObject("Hero");
-            Animator animator = AnimatorOn(go);
-            var control = go.AddComponent<AnimatorControl01>();
-            control.m_activePlay = true;
-            control.m_loopTime = 3;
+            AnimatorControl01 control = Looper(out Animator animator);
             int once = 0, all = 0;
             control.OnOncePlayFinish += s => { once++; return false; };
             control.OnAllPlayFinish += s => { all++; return false; };
@@ -108,11 +108,7 @@ namespace Game.Tests
         [Fact]
         public void AnimatorControl01OnceHandlerReturningTrueStopsIt()
         {
-            var go = new GameObject("Hero");
-            Animator animator = AnimatorOn(go);
-            var control = go.AddComponent<AnimatorControl01>();
-            control.m_activePlay = true;
-            control.m_loopTime = 3;
+            AnimatorControl01 control = Looper(out Animator animator);
             int all = 0;
             control.OnOncePlayFinish += s => true;
             control.OnAllPlayFinish += s => { all++; return false; };
@@ -166,23 +162,26 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Tween01RandomZStartSwingsWithinItsRange()
+        public void Tween01RandomZStartAtTheSecondEndSwingsWithinItsRange()
         {
-            // Each object picks either end at random; ten make both picks all but certain.
-            var leaves = new List<Transform>();
-            for (int i = 0; i < 10; i++)
-                leaves.Add(Wobbler(Vector3.zero, t =>
+            // Rand picks either end: wake leaves until one starts at the second end (-20).
+            Transform leaf = null;
+            for (int i = 0; i < 64 && (leaf == null || Z(leaf) > 0); i++)
+                leaf = Wobbler(Vector3.zero, t =>
                 {
                     t.m_XMoveOpen = t.m_YMoveOpen = false;
                     t.m_ZRange = new Vector2(20, -20);
                     t.m_ZstartOffset = Tween01.StartOffset.Rand;
-                }).transform);
+                }).transform;
+            Assert.Equal(-20f, Z(leaf), 3);
+            float min = 0, max = 0;
             for (int i = 0; i < 30; i++)
             {
                 StandIn.Step();
-                foreach (Transform leaf in leaves)
-                    Assert.InRange(Z(leaf), -20.5f, 20.5f);
+                (min, max) = (Mathf.Min(min, Z(leaf)), Mathf.Max(max, Z(leaf)));
             }
+            Assert.InRange(min, -20.5f, -19.5f);
+            Assert.InRange(max, 19.5f, 20.5f);
         }
 
         static Tween02 Blinker(UIWidget widget)

@@ -11,15 +11,7 @@ namespace Game.Tests
             void Tap() { taps++; }
         }
 
-        readonly int width = Screen.width, height = Screen.height;
-
         public NguiToolsTests() { Screen.SetResolution(480, 270, true); }
-
-        public override void Dispose()
-        {
-            Screen.SetResolution(width, height, true);
-            base.Dispose();
-        }
 
         // "UI Root" laid out for 135 px (0.5 NGUI units a pixel), its UI camera showing a world unit a pixel.
         static Camera UiRoot()
@@ -39,13 +31,6 @@ namespace Game.Tests
             go.transform.SetParent(parent, false);
             go.transform.localPosition = new Vector3(0, 0, -10);
             return go.AddComponent<Camera>();
-        }
-
-        static T Child<T>(GameObject parent, string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go.AddComponent<T>();
         }
 
         [Fact]

@@ -7,27 +7,10 @@ namespace Game.Tests
 {
     public class PlatformTests : StandInTest
     {
-        readonly int width = Screen.width, height = Screen.height;
-
-        public override void Dispose()
-        {
-            Screen.SetResolution(width, height, true);
-            // The settings asset stays loaded across tests: let the next test read its own.
-            Object.DestroyImmediate(SettingReader.ScriptableObject);
-            base.Dispose();
-        }
-
         void UseSettings(string field)
         {
             WriteFile("Assets/Resources/SettingAsset.asset", Settings(field));
             Object.DestroyImmediate(SettingReader.ScriptableObject);
-        }
-
-        static T Child<T>(GameObject parent, string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go.AddComponent<T>();
         }
 
         static HealthNoticeControl HealthNotice(bool notice, bool codes)

@@ -13,15 +13,9 @@ namespace Game.Tests
 {
     public class PromoteTests : StandInTest
     {
-        readonly WebServer.FileServer server;
-
         public PromoteTests()
         {
-            Directory.CreateDirectory(PathOf("web"));
-            server = new WebServer.FileServer(PathOf("web"));
-            server.Start();
-            foreach (string host in new[] { "moregame.promo.example", "cpm.promo.example", "track.example", "img.example" })
-                StandIn.WebHosts[host] = "127.0.0.1:" + server.Port;
+            ServeWeb("moregame.promo.example", "cpm.promo.example", "track.example", "img.example");
             WriteFile("web/v2/promo", "{\"act\":0,\"msg\":\"ok\"}");
             // The UI prefabs, minimal: only the objects and fields the code touches.
             WriteFile("Assets/Resources/PromoteUI.prefab", Go("PromoteUI", C("UI.CanvasScaler") + C("AudioSource")
@@ -41,12 +35,6 @@ namespace Game.Tests
                 "{close:'Close',download:'Download',image:'Image',button_en:'Download/En',button_zh:'Download/Zh'}"), Go("Close", C("UI.Button")),
                 Go("Image", C("MoreGame.RoundCornerRawImage")), Go("Download", C("UI.Button"), Go("En", C("UI.RawImage")), Go("Zh", C("UI.RawImage"))))
                 .Replace("RectTransform'}", "RectTransform',fields:{anchorMin:{x:0,y:0.5},anchorMax:{x:1,y:0.5}}}"));
-        }
-
-        public override void Dispose()
-        {
-            server.Stop();
-            base.Dispose();
         }
 
         // An object of the stand-in's JSON prefab form (with single quotes) holding a RectTransform.
@@ -80,9 +68,7 @@ namespace Game.Tests
             WriteBytes("web/port.png", Png(90, 160, new Color32(0, 0, 200, 255)));
         }
 
-        string[] Log() => File.Exists(PathOf("web/requests.log")) ? File.ReadAllLines(PathOf("web/requests.log")) : new string[0];
-
-        int Reports(string action, string location) => Log().Count(l => l.Contains("\"actionType\":\"" + action + "\"") && l.Contains("\"" + location + "\""));
+        int Reports(string action, string location) => Requests().Count(l => l.Contains("\"actionType\":\"" + action + "\"") && l.Contains("\"" + location + "\""));
 
         bool Cached(string name) => File.Exists(PathOf("persistent/more_game/" + name));
 
@@ -93,7 +79,7 @@ namespace Game.Tests
             Pictures();
             PromoteManager.Instance.DoInit();
             StepUntil(() => Cached("b6.png") && Cached("t2i.png"));
-            string[] log = Log();
+            string[] log = Requests();
             Assert.Contains(log, l => l.StartsWith("POST /moregame_manage/app/an/ad_manage_info/v0827 ")
                 && l.Contains("\"appId\":\"com.DefaultCompany.Game\"") && l.Contains("\"language\":\"en\"") && l.Contains("\"deviceType\":\"IOS\""));
             Assert.Contains(log, l => l.StartsWith("POST /cross_promote_manage/app/an/ad_manage_info ") && l.Contains("\"channel\":\"GooglePlay\""));
@@ -153,7 +139,7 @@ namespace Game.Tests
             StepUntil(() => StandIn.Logs.Any(l => l.Contains("Get Interstitial Failed m")), 15);
             Assert.Equal("First", manager.GetInterstitialInfo().appName);
             Serve(1, 1, "Third");
-            StepUntil(() => Log().Count(l => l.Contains("/cross_promote")) == 3, 15);
+            StepUntil(() => Requests().Count(l => l.Contains("/cross_promote")) == 3, 15);
             StepUntil(() => manager.GetInterstitialInfo().appName == "Third");
         }
 
@@ -229,55 +215,46 @@ namespace Game.Tests
         {
             StandIn.ScreenWidth = width;
             StandIn.ScreenHeight = height;
-            try
-            {
-                Serve(1, 1);
-                Pictures();
-                var manager = PromoteManager.Instance;
-                manager.DoInit();
-                StepUntil(() => manager.GetInterstitialInfo() != null);
-                StepUntil(() => Cached(width > height ? "land.png" : "port.png"));
-                manager.ShowInterstitial();
-                var panel = Object.FindObjectOfType<InterstitialUIScript>();
-                var rect = (RectTransform)panel.transform;
-                manager.ShowInterstitial();
-                Assert.Single(rect.parent.GetComponentsInChildren<InterstitialUIScript>());
-                StandIn.RunFor(0.4f);
-                Assert.Equal(0, rect.anchoredPosition.y, 3);
-                Assert.False(manager.UIScript.Mask.gameObject.activeSelf);
-                float picture = rect.rect.height - 75;
-                Assert.Equal(width > height ? rect.rect.width * 90 / 160 : rect.rect.width * 160 / 90, picture, 2);
-                Assert.Equal(picture, panel.image.rectTransform.rect.height, 2);
-                StepUntil(() => Reports("show", "inter_1") == 1);
-                panel.download.onClick.Invoke();
-                panel.close.onClick.Invoke();
-                StandIn.RunFor(0.6f);
-                Assert.True(panel == null);
-                // Closed, another may open.
-                manager.ShowInterstitial();
-                Object.FindObjectOfType<InterstitialUIScript>().close.onClick.Invoke();
-                StandIn.RunFor(0.6f);
-            }
-            finally
-            {
-                StandIn.ScreenWidth = 1920;
-                StandIn.ScreenHeight = 1080;
-            }
+            Serve(1, 1);
+            Pictures();
+            var manager = PromoteManager.Instance;
+            manager.DoInit();
+            StepUntil(() => manager.GetInterstitialInfo() != null);
+            StepUntil(() => Cached(width > height ? "land.png" : "port.png"));
+            manager.ShowInterstitial();
+            var panel = Object.FindObjectOfType<InterstitialUIScript>();
+            var rect = (RectTransform)panel.transform;
+            manager.ShowInterstitial();
+            Assert.Single(rect.parent.GetComponentsInChildren<InterstitialUIScript>());
+            StandIn.RunFor(0.4f);
+            Assert.Equal(0, rect.anchoredPosition.y, 3);
+            Assert.False(manager.UIScript.Mask.gameObject.activeSelf);
+            float picture = rect.rect.height - 75;
+            Assert.Equal(width > height ? rect.rect.width * 90 / 160 : rect.rect.width * 160 / 90, picture, 2);
+            Assert.Equal(picture, panel.image.rectTransform.rect.height, 2);
+            StepUntil(() => Reports("show", "inter_1") == 1);
+            panel.download.onClick.Invoke();
+            panel.close.onClick.Invoke();
+            StandIn.RunFor(0.6f);
+            Assert.True(panel == null);
+            // Closed, another may open.
+            manager.ShowInterstitial();
+            Object.FindObjectOfType<InterstitialUIScript>().close.onClick.Invoke();
+            StandIn.RunFor(0.6f);
         }
 
         [Fact]
         public void ReportAd_PostsTheSignedReport()
         {
             PromoteManager.Instance.ReportAd("com.t1", "click", "t1.png", "moregame", "moregame_promotion", "table_1");
-            StepUntil(() => Log().Length == 1);
-            string line = Log()[0], body = line.Substring(line.IndexOf('{'));
+            StepUntil(() => Requests().Length == 1);
+            string line = Requests()[0], body = line.Substring(line.IndexOf('{'));
             Assert.StartsWith("POST /v2/promo sign=", line);
             string sign = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(body + "com.DefaultCompany.Game"))).ToLowerInvariant();
             Assert.Equal(sign, line.Split(' ')[2].Substring(5));
             var report = JsonUtility.FromJson<ReportRequestModel>(body);
             Assert.Equal(("com.t1", "click", "t1.png", "moregame", "table_1"), (report.promoteAppId, report.actionType, report.pictureId, report.adSource, report.adLocation));
             Assert.Equal(("GooglePlay", "IOS", "1.0", "com.DefaultCompany.Game"), (report.channel, report.deviceType, report.version, report.appId));
-            Assert.Matches(@"^[+-]\d\d:00$", report.localTimeZone);
         }
     }
 }

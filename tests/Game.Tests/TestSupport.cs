@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -17,6 +18,8 @@ namespace Game.Tests
     public abstract class StandInTest : IDisposable
     {
         protected readonly string Root;
+        readonly int screenWidth = StandIn.ScreenWidth, screenHeight = StandIn.ScreenHeight;
+        WebServer.FileServer web;
 
         protected StandInTest()
         {
@@ -99,8 +102,46 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>Runs a coroutine on a host behaviour to its end.</summary>
+        protected static void Run(IEnumerator routine)
+        {
+            bool done = false;
+            IEnumerator Wrap() { yield return routine; done = true; }
+            new GameObject("Host").AddComponent<Host>().StartCoroutine(Wrap());
+            StepUntil(() => done);
+        }
+
+        class Host : MonoBehaviour
+        {
+        }
+
+        protected static void Near(Vector3 expected, Vector3 actual, float eps = 1e-3f) =>
+            Assert.True((expected - actual).magnitude < eps, "expected " + expected + ", got " + actual);
+
+        protected static T Child<T>(GameObject parent, string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>Serves the test's web/ folder on 127.0.0.1 for the given hosts until Dispose.</summary>
+        protected void ServeWeb(params string[] hosts)
+        {
+            Directory.CreateDirectory(PathOf("web"));
+            web = new WebServer.FileServer(PathOf("web"));
+            web.Start();
+            foreach (string host in hosts) StandIn.WebHosts[host] = "127.0.0.1:" + web.Port;
+        }
+
+        /// <summary>The requests the web server has had, one a line.</summary>
+        protected string[] Requests() => File.Exists(PathOf("web/requests.log")) ? File.ReadAllLines(PathOf("web/requests.log")) : new string[0];
+
         public virtual void Dispose()
         {
+            web?.Stop();
+            StandIn.ScreenWidth = screenWidth;
+            StandIn.ScreenHeight = screenHeight;
             StandIn.Reset();
             try { Directory.Delete(Root, true); } catch (IOException) { }
         }

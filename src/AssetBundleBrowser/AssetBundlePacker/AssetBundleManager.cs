@@ -12,7 +12,7 @@ namespace AssetBundleBrowser.AssetBundlePacker
     /// </summary>
     public class AssetBundleManager : AssetBundleBaseGameManager<AssetBundleManager>
     {
-        public const string MAIN_APP_NAME = "mainapp";
+        private const string MAIN_APP_NAME = "mainapp";
 
         // Its own marker, so an interrupted main-app copy and a sub-game copy do not mix.
         private const string COPY_FINISH_KEY = "MainApp_CopyAllInitialFiles_IsFinish";
@@ -24,8 +24,6 @@ namespace AssetBundleBrowser.AssetBundlePacker
             if (assetbundle_permanent_ == null) assetbundle_permanent_ = new Dictionary<string, AssetBundle>();
             if (assetbundle_cache_ == null) assetbundle_cache_ = new Dictionary<string, AssetBundle>();
             if (assetbundle_temporary_ == null) assetbundle_temporary_ = new Dictionary<string, AssetBundle>();
-            IsReady = false;
-            ErrorCode = emErrorCode.None;
 
             StartCoroutine(Preprocess());
         }
@@ -35,11 +33,6 @@ namespace AssetBundleBrowser.AssetBundlePacker
         //========================================================================
         private IEnumerator Preprocess()
         {
-            if (!Directory.Exists(Common.PATH + "/" + MAIN_APP_NAME))
-            {
-                Directory.CreateDirectory(Common.PATH + "/" + MAIN_APP_NAME);
-            }
-
             // As for a sub-game: copy the installed files when the local manifest is missing,
             // unreadable, older than the installed one, or the last copy was interrupted.
             bool do_initial_copy = true;
@@ -94,7 +87,7 @@ namespace AssetBundleBrowser.AssetBundlePacker
             ResourcesPackages = Common.LoadResourcesPackages(MAIN_APP_NAME);
 
             Version = ResourcesManifest.Data.Version;
-            IsReady = ErrorCode == emErrorCode.None;
+            IsReady = true;
 
             Debug.Log("AssetBundleManager launch finish:" + MAIN_APP_NAME);
             return true;

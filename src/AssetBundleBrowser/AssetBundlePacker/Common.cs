@@ -11,9 +11,9 @@ namespace AssetBundleBrowser.AssetBundlePacker
     /// </summary>
     public static class Common
     {
-        public const string MAIN_MANIFEST_FILE_NAME = "AssetBundle";
+        private const string MAIN_MANIFEST_FILE_NAME = "AssetBundle";
         public const string RESOURCES_MANIFEST_FILE_NAME = "ResourcesManifest.cfg";
-        public const string RESOURCES_PACKAGES_FILE_NAME = "ResourcesPackages.cfg";
+        private const string RESOURCES_PACKAGES_FILE_NAME = "ResourcesPackages.cfg";
 
         public static readonly string[] MAIN_CONFIG_NAME_ARRAY =
         {
@@ -44,13 +44,11 @@ namespace AssetBundleBrowser.AssetBundlePacker
             return Application.temporaryCachePath + "/" + app.ToLower() + "/" + file_name;
         }
 
+        /// <summary>
+        /// A missing source copies nothing.
+        /// </summary>
         public static IEnumerator StartCopyFile(string src, string dest)
         {
-            if (!File.Exists(src))
-            {
-                Debug.LogWarning("Common.StartCopyFile - no file: " + src);
-                yield break;
-            }
             FileHelper.SyncCopyStreamingAssetsToFile(src, dest);
             yield return null;
         }
@@ -65,10 +63,7 @@ namespace AssetBundleBrowser.AssetBundlePacker
         /// </summary>
         public static AssetBundleManifest LoadMainManifest(string app)
         {
-            string full_name = GetFileFullName(MAIN_MANIFEST_FILE_NAME, app);
-            if (!File.Exists(full_name)) return null;
-
-            AssetBundle main_ab = AssetBundle.LoadFromFile(full_name);
+            AssetBundle main_ab = AssetBundle.LoadFromFile(GetFileFullName(MAIN_MANIFEST_FILE_NAME, app));
             if (main_ab == null) return null;
 
             AssetBundleManifest manifest = main_ab.LoadAsset<AssetBundleManifest>("AssetBundleManifest");

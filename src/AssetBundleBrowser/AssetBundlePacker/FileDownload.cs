@@ -5,12 +5,11 @@ using UnityEngine.Networking;
 namespace AssetBundleBrowser.AssetBundlePacker
 {
     /// <summary>
-    /// Downloads URL + FileName into Folder + FileName. Start it, then poll IsDone and IsFailed.
+    /// Downloads URL + FileName into folder + FileName. Start it, then poll IsDone and IsFailed.
     /// </summary>
     public class FileDownload
     {
         public string URL { get; private set; }
-        public string Folder { get; private set; }
         public string FileName { get; private set; }
 
         public bool IsFailed { get; private set; }
@@ -27,20 +26,19 @@ namespace AssetBundleBrowser.AssetBundlePacker
             }
         }
 
+        private readonly string m_Folder;
         private UnityWebRequest m_Request;
         private bool m_IsDone;
 
         public FileDownload(string url_prefix, string folder, string file_name)
         {
             URL = url_prefix;
-            Folder = folder;
+            m_Folder = folder;
             FileName = file_name;
         }
 
         public void Start()
         {
-            m_IsDone = false;
-            IsFailed = false;
             m_Request = UnityWebRequest.Get(URL + FileName);
             m_Request.SendWebRequest();
         }
@@ -54,19 +52,9 @@ namespace AssetBundleBrowser.AssetBundlePacker
             }
             else
             {
-                try
-                {
-                    string path = Folder + FileName;
-                    string directory = Path.GetDirectoryName(path);
-                    if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
-                        Directory.CreateDirectory(directory);
-                    File.WriteAllBytes(path, m_Request.downloadHandler.data);
-                }
-                catch (System.Exception e)
-                {
-                    Debug.LogWarning("FileDownload can't save " + Folder + FileName + "\n" + e.Message);
-                    IsFailed = true;
-                }
+                string path = m_Folder + FileName;
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllBytes(path, m_Request.downloadHandler.data);
             }
             m_Request.Dispose();
             m_Request = null;

@@ -9,12 +9,30 @@ namespace AssetBundleBrowser.AssetBundlePacker
     {
         public ResourcesManifestData Data;
 
-        private Dictionary<string, List<string>> m_AssetTable;
-        private Dictionary<string, string> m_SceneTable;
+        private Dictionary<string, List<string>> m_AssetTable = new Dictionary<string, List<string>>();
+        private Dictionary<string, string> m_SceneTable = new Dictionary<string, string>();
 
         public ResourcesManifest(ResourcesManifestData data)
         {
             Data = data;
+            foreach (var ab in data.AssetBundles.Values)
+            {
+                foreach (var asset in ab.Assets)
+                {
+                    string key = asset.ToLower();
+                    List<string> list;
+                    if (!m_AssetTable.TryGetValue(key, out list))
+                    {
+                        list = new List<string>();
+                        m_AssetTable.Add(key, list);
+                    }
+                    list.Add(ab.AssetBundleName);
+                }
+                foreach (var scene in ab.Scenes)
+                {
+                    m_SceneTable.TryAdd(scene, ab.AssetBundleName);
+                }
+            }
         }
 
         /// <summary>
@@ -22,12 +40,8 @@ namespace AssetBundleBrowser.AssetBundlePacker
         /// </summary>
         public string[] GetAllAssetBundleName(string asset)
         {
-            if (string.IsNullOrEmpty(asset)) return null;
-            BuildTables();
-
             List<string> list;
-            if (m_AssetTable.TryGetValue(asset.ToLower(), out list)) return list.ToArray();
-            return null;
+            return m_AssetTable.TryGetValue(asset.ToLower(), out list) ? list.ToArray() : null;
         }
 
         /// <summary>
@@ -35,46 +49,9 @@ namespace AssetBundleBrowser.AssetBundlePacker
         /// </summary>
         public string GetAssetBundleNameBySceneLevelName(string scene_name)
         {
-            if (string.IsNullOrEmpty(scene_name)) return null;
-            BuildTables();
-
             string ret;
             m_SceneTable.TryGetValue(scene_name, out ret);
             return ret;
-        }
-
-        private void BuildTables()
-        {
-            if (m_AssetTable != null) return;
-
-            m_AssetTable = new Dictionary<string, List<string>>();
-            m_SceneTable = new Dictionary<string, string>();
-            if (Data == null || Data.AssetBundles == null) return;
-
-            foreach (var ab in Data.AssetBundles.Values)
-            {
-                if (ab.Assets != null)
-                {
-                    foreach (var asset in ab.Assets)
-                    {
-                        string key = asset.ToLower();
-                        List<string> list;
-                        if (!m_AssetTable.TryGetValue(key, out list))
-                        {
-                            list = new List<string>();
-                            m_AssetTable.Add(key, list);
-                        }
-                        list.Add(ab.AssetBundleName);
-                    }
-                }
-                if (ab.Scenes != null)
-                {
-                    foreach (var scene in ab.Scenes)
-                    {
-                        if (!m_SceneTable.ContainsKey(scene)) m_SceneTable.Add(scene, ab.AssetBundleName);
-                    }
-                }
-            }
         }
     }
 }

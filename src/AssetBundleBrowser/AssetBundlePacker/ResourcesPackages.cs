@@ -5,11 +5,11 @@ namespace AssetBundleBrowser.AssetBundlePacker
     /// </summary>
     public class ResourcesPackages
     {
-        public ResourcesPackagesData Data;
+        private ResourcesPackagesData m_Data;
 
         public ResourcesPackages(ResourcesPackagesData data)
         {
-            Data = data;
+            m_Data = data;
         }
 
         /// <summary>
@@ -17,10 +17,8 @@ namespace AssetBundleBrowser.AssetBundlePacker
         /// </summary>
         public ResourcesPackagesData.Package Find(string name)
         {
-            if (Data == null || Data.Packages == null || string.IsNullOrEmpty(name)) return null;
-
             ResourcesPackagesData.Package ret;
-            Data.Packages.TryGetValue(name, out ret);
+            m_Data.Packages.TryGetValue(name, out ret);
             return ret;
         }
     }
