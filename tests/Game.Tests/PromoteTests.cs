@@ -173,6 +173,7 @@ namespace Game.Tests
             Assert.Equal(1, Reports("show", "table_1"));
             // The banners page on by themselves; the panel fits the safe area.
             var view = ui.bannerView.GetComponent<MoreGame.UI.PageView>();
+            StepUntil(() => view.currentPage == 0);
             StepUntil(() => view.currentPage == 1);
             StandIn.RunFor(0.4f);
             Assert.Equal(-ui.bannerView.rect.width, ui.bannerRoot.anchoredPosition.x, 2);
