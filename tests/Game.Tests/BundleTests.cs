@@ -107,7 +107,7 @@ namespace Game.Tests
         [Theory, InlineData(true), InlineData(false)]
         public void FirstLaunchCopiesInstalledFiles(bool hotFix)
         {
-            WriteFile("Assets/Resources/SettingAsset.asset", Settings("\"IsNeedHotFix\":" + (hotFix ? "true" : "false")));
+            Setting.IsNeedHotFix = hotFix;
             WriteGame001(3);
             WriteStores("Assets/Game/Game001/Store/");
             ResourcesManager.SetGameFolderName("Game001");
@@ -137,7 +137,7 @@ namespace Game.Tests
             WriteFile("persistent/game001/ResourcesManifest.cfg", local == "unreadable" ? "not json" : "{\"Version\":" + (local == "older" ? 1 : 2) + "}");
             PlayerPrefs.SetInt("CopyAllInitialFiles_IsFinish", local == "interrupted" ? 0 : 1);
             PlayerPrefs.SetString("Copied_Version", local == "newAppVersion" ? "0.9" : Application.version);
-            WriteFile("Assets/Resources/SettingAsset.asset", Settings("\"isSingleGameApp\":true"));
+            Setting.isSingleGameApp = true;
             AssetBundleSubGameManager game = GameReady();
             Assert.True(game.IsReady);
             Assert.Equal(copies, game.ResourcesPackages.Find("level1") != null);
@@ -194,7 +194,7 @@ namespace Game.Tests
         [Fact]
         public void LookupsAnswerFromManifestsAndFiles()
         {
-            WriteFile("Assets/Resources/SettingAsset.asset", Settings("\"IsNeedHotFix\":true"));
+            Setting.IsNeedHotFix = true;
             AssetBundleSubGameManager game = BothReady();
             AssetBundleManager main = AssetBundleManager.Instance;
             Assert.True(main.IsExist("mainapp_common"));

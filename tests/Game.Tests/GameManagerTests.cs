@@ -21,13 +21,12 @@ namespace Game.Tests
 
         // J13: the store plist follows the language, and the HUAWEI channel before it.
         [Theory]
-        [InlineData("English", "GooglePlay", "en.unlock")]
-        [InlineData("ChineseSimplified", "GooglePlay", "cn.unlock")]
-        [InlineData("English", "HUAWEI", "hw.unlock")]
-        public void StartGameLaunchesSyncsStoreAndRestartsLua(string language, string channel, string product)
+        [InlineData(SystemLanguage.English, "GooglePlay", "en.unlock")]
+        [InlineData(SystemLanguage.ChineseSimplified, "GooglePlay", "cn.unlock")]
+        [InlineData(SystemLanguage.English, "HUAWEI", "hw.unlock")]
+        public void StartGameLaunchesSyncsStoreAndRestartsLua(SystemLanguage language, string channel, string product)
         {
-            WriteFile("Assets/Resources/SettingAsset.asset",
-                Settings("\"Language\":\"" + language + "\"", "\"Channel\":\"" + channel + "\"", "\"GameName\":\"Game002\""));
+            (Setting.Language, Setting.Channel, Setting.GameName) = (language, channel, "Game002");
             Assert.NotNull(XLuaManager.Instance.GetLuaEnv());
             Assert.Equal("Game002", XLuaManager.CurrentGameFolder);
             StartGame001();

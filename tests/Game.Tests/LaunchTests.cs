@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Net.Http;
 using System.Text;
 using AssetBundleBrowser.AssetBundlePacker;
@@ -12,7 +13,6 @@ namespace Game.Tests
     {
         const string PrefabPath = "Assets/MainApp/Prefabs/GameLaunch.prefab";
         const string LuaPath = "Assets/MainApp/LuaScripts/GameMain.lua.txt";
-        const string Prefab = "{\"name\":\"GameLaunch\",\"active\":true,\"components\":[{\"type\":\"XLuaManagerMain\",\"fields\":{}}],\"children\":[]}";
         const string GameMain = "GameMain = {}\nfunction GameMain.Start()\n" +
             " local m = CS.AssetBundleBrowser.AssetBundlePacker.AssetBundleManager.Instance\n" +
             " CS.UnityEngine.Debug.Log('GameMain.Start ready=' .. tostring(m.IsReady) .. ' failed=' .. tostring(m.IsFailed))\nend\n";
@@ -29,7 +29,7 @@ namespace Game.Tests
                 "{\"AssetBundleName\":\"mainapp_launch\",\"IsNative\":true,\"Assets\":[" + assets + "],\"Scenes\":[]}}}");
             WriteFile("Assets/StreamingAssets/mainapp/ResourcesPackages.cfg", "{\"Packages\":{}}");
             WriteBundle("Assets/StreamingAssets/mainapp/mainapp_launch", bundled ? new Dictionary<string, byte[]> {
-                [PrefabPath] = Encoding.UTF8.GetBytes(Prefab), [LuaPath] = Encoding.UTF8.GetBytes(GameMain) }
+                [PrefabPath] = File.ReadAllBytes(PathOf(PrefabPath)), [LuaPath] = Encoding.UTF8.GetBytes(GameMain) }
                 : new Dictionary<string, byte[]>());
         }
 
@@ -51,7 +51,6 @@ namespace Game.Tests
         public void LaunchInEditorWaitsForMainAppThenStartsGameMain(bool withMainApp, string started)
         {
             if (withMainApp) WriteMainApp(false);
-            WriteFile(PrefabPath, Prefab);
             WriteFile(LuaPath, GameMain);
             Launch();
             Assert.IsType<DefaultLoadPattern>(ResourcesManager.LoadPattern);
@@ -69,7 +68,7 @@ namespace Game.Tests
         public void LaunchFromBundlesInPlayerOrWhenSet(bool isEditor, bool fromBundle)
         {
             StandIn.IsEditor = isEditor;
-            WriteFile("Assets/Resources/SettingAsset.asset", Settings("\"isLoadFromAssetBundle\":" + (fromBundle ? "true" : "false")));
+            Setting.isLoadFromAssetBundle = fromBundle;
             WriteMainApp(true);
             Launch();
             Assert.IsType<AssetBundleLoadPattern>(ResourcesManager.LoadPattern);
@@ -91,7 +90,6 @@ namespace Game.Tests
         [Fact]
         public void ConsoleRunsChunkInMainLuaAndAnswers()
         {
-            WriteFile(PrefabPath, Prefab);
             WriteFile(LuaPath, GameMain);
             Launch();
             Assert.Equal("DONE\nLog: console sees GameMain true",

@@ -37,8 +37,7 @@ namespace Game.Tests
         [InlineData(false, false, null, null)]
         public void SummaryLoad_FallsBackWhenTheServerFails(bool hotFix, bool singleGameApp, string reply, string expected)
         {
-            WriteFile("Assets/Resources/SettingAsset.asset", Settings("\"IsNeedHotFix\":" + (hotFix ? "true" : "false"),
-                "\"isSingleGameApp\":" + (singleGameApp ? "true" : "false")));
+            (Setting.IsNeedHotFix, Setting.isSingleGameApp) = (hotFix, singleGameApp);
             if (reply != null) WriteFile("web/summary", reply);
             if (expected != null)
             {

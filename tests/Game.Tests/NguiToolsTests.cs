@@ -63,11 +63,6 @@ namespace Game.Tests
             cam.clearFlags = CameraClearFlags.SolidColor;
             cam.backgroundColor = Color.red;
             WriteBytes("Assets/Resources/Logo.png", Png(64, 32, new Color32(0, 0, 255, 255)));
-            WriteFile("Assets/Resources/Prefabs/WaterMark3D.prefab",
-                "{\"name\":\"WaterMark3D\",\"components\":[{\"type\":\"UnityEngine.MeshRenderer\"}]}");
-            // The prefab form cannot name a material asset: give the loaded prefab its quad's material.
-            var prefab = Resources.Load<GameObject>("Prefabs/WaterMark3D");
-            prefab.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
 
             Texture2D shot = WJNGUITools.CaptureScreenWithWaterMark3D("Logo");
 

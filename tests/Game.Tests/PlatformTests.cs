@@ -7,12 +7,6 @@ namespace Game.Tests
 {
     public class PlatformTests : StandInTest
     {
-        void UseSettings(string field)
-        {
-            WriteFile("Assets/Resources/SettingAsset.asset", Settings(field));
-            Object.DestroyImmediate(SettingReader.ScriptableObject);
-        }
-
         static HealthNoticeControl HealthNotice(bool notice, bool codes)
         {
             var go = new GameObject("HealthNotice");
@@ -29,7 +23,7 @@ namespace Game.Tests
         [Fact]
         public void HealthNoticeShowsForChineseWithItsCodes()
         {
-            UseSettings("\"Language\":\"Chinese\"");
+            Setting.Language = SystemLanguage.Chinese;
             HealthNoticeControl shown = HealthNotice(true, true);
             Assert.True(shown.gameObject.activeSelf);
             Assert.Equal(shown.code1 + " " + shown.code2, shown.copyright1Lbl.text);
@@ -40,7 +34,7 @@ namespace Game.Tests
             Assert.False(plain.copyright1Lbl.gameObject.activeSelf || plain.copyright3Lbl.gameObject.activeSelf);
             Assert.False(HealthNotice(false, true).gameObject.activeSelf);
 
-            UseSettings("\"Language\":\"English\"");
+            Setting.Language = SystemLanguage.English;
             Assert.False(HealthNotice(true, true).gameObject.activeSelf);
         }
 

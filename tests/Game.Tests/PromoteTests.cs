@@ -17,31 +17,7 @@ namespace Game.Tests
         {
             ServeWeb("moregame.promo.example", "cpm.promo.example", "track.example", "img.example");
             WriteFile("web/v2/promo", "{\"act\":0,\"msg\":\"ok\"}");
-            // The UI prefabs, minimal: only the objects and fields the code touches.
-            WriteFile("Assets/Resources/PromoteUI.prefab", Go("PromoteUI", C("UI.CanvasScaler") + C("AudioSource")
-                + C("MoreGame.PromoteUIScript", "{P2:'Panel/P2',Mask:'Mask',SafeArea:'Panel',root:'Panel/P2/Root',bannerRoot:'Panel/P2/Root/View/Banners',"
-                    + "tableRoot:'Panel/P2/Root/Tables',bannerView:'Panel/P2/Root/View',bgPanel:'Bg',close:'Panel/P2/Close'}"),
-                Go("Mask", ""), Go("Panel", "", Go("P2", "", Go("Root", "", Go("View", C("MoreGame.UI.PageView"), Go("Banners", "")),
-                    Go("Tables", "")), Go("Close", C("UI.Button")))), Go("Bg", C("UI.RawImage"))));
-            string icon = C("UI.RawImage") + C("UI.Button");
-            WriteFile("Assets/Resources/MoreGameButton.prefab", Go("MoreGameButton", C("AudioSource")
-                + C("MoreGameButtonScript", "{zh:'zh',en:'en',DefaultURL:'http://store.example/more'}"),
-                Go("zh", icon, Go("Icon", C("UI.RawImage") + C("MoreGame.IconScript"))), Go("en", icon, Go("Icon", C("UI.RawImage") + C("MoreGame.IconScript")))));
-            WriteFile("Assets/Resources/BannerItem.prefab", Go("BannerItem", icon + C("MoreGame.BannerItemScript")));
-            WriteFile("Assets/Resources/TableItem.prefab", Go("TableItem", C("MoreGame.TableItemScript",
-                "{icon:'Icon',appName:'Name',desc:'Desc',buttonText:'Install/Text',installButton:'Install'}"), Go("Icon", C("UI.RawImage")),
-                Go("Name", C("UI.Text")), Go("Desc", C("UI.Text")), Go("Install", C("UI.Button"), Go("Text", C("UI.Text")))));
-            WriteFile("Assets/Resources/InterstitialPanel.prefab", Go("InterstitialPanel", C("InterstitialUIScript",
-                "{close:'Close',download:'Download',image:'Image',button_en:'Download/En',button_zh:'Download/Zh'}"), Go("Close", C("UI.Button")),
-                Go("Image", C("MoreGame.RoundCornerRawImage")), Go("Download", C("UI.Button"), Go("En", C("UI.RawImage")), Go("Zh", C("UI.RawImage"))))
-                .Replace("RectTransform'}", "RectTransform',fields:{anchorMin:{x:0,y:0.5},anchorMax:{x:1,y:0.5}}}"));
         }
-
-        // An object of the stand-in's JSON prefab form (with single quotes) holding a RectTransform.
-        static string Go(string name, string components, params string[] children) =>
-            "{name:'" + name + "',components:[{type:'RectTransform'}" + components + "],children:[" + string.Join(",", children) + "]}";
-
-        static string C(string type, string fields = "{}") => ",{type:'" + type + "',fields:" + fields + "}";
 
         // The promotion server's replies: banners, tables and an interstitial named app.
         void Serve(int banners, int tables, string app = "Inter", int act = 0, bool open = true)
@@ -183,6 +159,8 @@ namespace Game.Tests
             StandIn.RunFor(1f);
             Assert.False(ui.P2.gameObject.activeSelf || ui.bgPanel.gameObject.activeSelf || ui.Mask.gameObject.activeSelf);
             Assert.Equal(1, closed);
+            // The shipped views name their sounds.
+            Assert.DoesNotContain(StandIn.Logs, l => l.Contains("null AudioClip"));
         }
 
         [Fact]
@@ -192,7 +170,7 @@ namespace Game.Tests
             var manager = PromoteManager.Instance;
             manager.DoInit();
             var button = manager.UIScript.MoreGameButton;
-            var defaultIcon = button.DefaultIcon = new Texture2D(4, 4);
+            var defaultIcon = button.DefaultIcon;
             StepUntil(() => manager.GetTexAction() != null);
             Assert.False(manager.Show().UIScript.MoreGameButton.gameObject.activeSelf);
             Serve(1, 1);

@@ -32,23 +32,17 @@ namespace Game.Tests
             StandIn.DataPath = Path.Combine(Root, "Assets");
             StandIn.PersistentDataPath = Path.Combine(Root, "persistent");
             Directory.CreateDirectory(StandIn.PersistentDataPath);
-            WriteFile("Assets/Resources/SettingAsset.asset", Settings());
+            // What ships under the repo's Assets/ (settings, views and their placeholder assets).
+            foreach (string file in Directory.GetFiles(Path.Combine(Repo, "Assets"), "*", SearchOption.AllDirectories))
+                WriteBytes(Path.GetRelativePath(Repo, file), File.ReadAllBytes(file));
         }
 
-        /// <summary>The settings asset's JSON, with the given fields changed (e.g. "\"GameName\":\"Game002\"").</summary>
-        protected static string Settings(params string[] fields)
-        {
-            var all = new List<string> { "\"IsNeedHotFix\":false", "\"isLoadFromAssetBundle\":false",
-                "\"Language\":\"English\"", "\"GameName\":\"Game001\"", "\"isSingleGameApp\":false",
-                "\"isUseProductionServerInDebug\":true", "\"IsStaging\":false", "\"Channel\":\"GooglePlay\"" };
-            foreach (string field in fields)
-            {
-                string key = field.Substring(0, field.IndexOf(':'));
-                all.RemoveAll(f => f.StartsWith(key + ":"));
-                all.Add(field);
-            }
-            return "{" + string.Join(",", all) + "}";
-        }
+        static readonly string Repo = FindRepo(AppContext.BaseDirectory);
+
+        static string FindRepo(string dir) => File.Exists(Path.Combine(dir, "Game.sln")) ? dir : FindRepo(Path.GetDirectoryName(dir.TrimEnd('/')));
+
+        /// <summary>The shipped settings, loaded; a test changes them in memory.</summary>
+        protected static TORVILOR.SettingAsset Setting => TORVILOR.SettingReader.ScriptableObject;
 
         /// <summary>Full path of a path relative to the test's root ("Assets/..." or "persistent/...").</summary>
         protected string PathOf(string relative) => Path.Combine(Root, relative);

@@ -252,6 +252,7 @@ namespace UnityEngine
                 JToken token = JToken.Load(reader);
                 if (token.Type != JTokenType.String || m_root == null) return null;
                 string path = (string)token;
+                if (path.StartsWith("Assets/")) return AssetFiles.LoadProjectFile(path, objectType);
                 Transform t = path.Length == 0 ? m_root.transform : m_root.transform.Find(path);
                 if (t == null)
                 {
