@@ -268,9 +268,9 @@ public class DynamicAsset : MonoBehaviour
     /// <param name="assetData"></param>
     public void ChangeSpineSkeleton(SkeletonDataAsset dataAsset, DynamicAssetData assetData)
     {
-        // Only acts when target already holds a skeleton component; otherwise assetData is left
-        // unchanged.
-        SkeletonAnimation spineAnimation = target as SkeletonAnimation;
+        // Only acts on the object's SkeletonAnimation (whose target is its MeshRenderer) or on a
+        // SkeletonGraphic target; otherwise assetData is left unchanged.
+        SkeletonAnimation spineAnimation = IsSpine ? mSkeleton as SkeletonAnimation : null;
         if (spineAnimation)
         {
             spineAnimation.skeletonDataAsset = dataAsset;

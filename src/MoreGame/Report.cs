@@ -26,7 +26,7 @@ namespace MoreGame
                 pictureId = pictureId,
                 adLocation = adLocation,
                 localTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
-                localTimeZone = System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.UtcNow).Hours.ToString("+00") + ":00"
+                localTimeZone = System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours.ToString("+00;-00") + ":00"
             });
             string url = "http://track.example/v2/promo";
             yield return Requests.RequestInfo<ReportResponseModel>(url, data, null, appKey);

@@ -143,6 +143,16 @@ namespace Game.Tests
             Assert.Equal(copies, game.ResourcesPackages.Find("level1") != null);
         }
 
+        // J11: relaunching the running game, its name in any case, keeps the pack and what it loaded.
+        [Fact]
+        public void RelaunchOfTheRunningGameKeepsIt()
+        {
+            AssetBundleSubGameManager game = BothReady();
+            game.FindAllAssetNames("game001_res");
+            Assert.False(game.Relaunch("Game001"));
+            Assert.True(Held(Installed("game001", "game001_res")));
+        }
+
         // J11: launch errors.
         [Theory]
         [InlineData("AssetBundle", emErrorCode.LoadMainManifestFailed)]

@@ -111,6 +111,17 @@ namespace Game.Tests
             StandIn.Step();
             Assert.Equal(48, graphic.OverrideTexture.width);
             Assert.True(old == null);
+
+            // On a SkeletonAnimation object the target is its MeshRenderer; the swap reaches the skeleton.
+            var go = new GameObject("Animation");
+            go.AddComponent<MeshRenderer>();
+            var animation = go.AddComponent<SkeletonAnimation>();
+            DynamicAsset asset = go.AddComponent<DynamicAsset>();
+            DynamicAssetData data = Data(Sheet, 64);
+            asset.ChangeSpineSkeleton(skeleton, data);
+            Assert.Same(skeleton, animation.skeletonDataAsset);
+            Assert.True(animation.valid);
+            Assert.Same(data, asset.assetData);
         }
 
         [Fact]

@@ -38,14 +38,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RestartGivesAFreshRuntimeAndReloadScriptRunsTheFileAgain()
+        public void RestartGivesAFreshRuntimeAndReloadScriptRunsTheEditedFile()
         {
             WriteFile(Container + "CommonMain.lua.txt", CommonMain);
             WriteFile(Container + "GameMain.lua.txt", GameMain);
             XLuaManagerMain manager = XLuaManagerMain.Instance;
             manager.SafeDoString("marker = 1");
+            // The file edited since it was loaded: the reload runs the new text.
+            WriteFile(Container + "GameMain.lua.txt", GameMain + " edited = true");
             manager.ReloadScript("GameMain");
-            Assert.Equal(2L, Lua(manager.GetLuaEnv(), "return loads"));
+            Assert.Equal((2L, true), (Lua(manager.GetLuaEnv(), "return loads"), Lua(manager.GetLuaEnv(), "return edited")));
 
             manager.Restart();
             LuaEnv env = manager.GetLuaEnv();

@@ -225,7 +225,19 @@ namespace Game.Tests
         [Fact]
         public void ReportAd_PostsTheSignedReport()
         {
-            PromoteManager.Instance.ReportAd("com.t1", "click", "t1.png", "moregame", "moregame_promotion", "table_1");
+            // In a zone behind UTC.
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT+5");
+            System.Globalization.CultureInfo.CurrentCulture.ClearCachedData();
+            try
+            {
+                PromoteManager.Instance.ReportAd("com.t1", "click", "t1.png", "moregame", "moregame_promotion", "table_1");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                System.Globalization.CultureInfo.CurrentCulture.ClearCachedData();
+            }
             StepUntil(() => Requests().Length == 1);
             string line = Requests()[0], body = line.Substring(line.IndexOf('{'));
             Assert.StartsWith("POST /v2/promo sign=", line);
@@ -234,6 +246,7 @@ namespace Game.Tests
             var report = JsonUtility.FromJson<ReportRequestModel>(body);
             Assert.Equal(("com.t1", "click", "t1.png", "moregame", "table_1"), (report.promoteAppId, report.actionType, report.pictureId, report.adSource, report.adLocation));
             Assert.Equal(("GooglePlay", "IOS", "1.0", "com.DefaultCompany.Game"), (report.channel, report.deviceType, report.version, report.appId));
+            Assert.Equal("-05:00", report.localTimeZone);
         }
     }
 }

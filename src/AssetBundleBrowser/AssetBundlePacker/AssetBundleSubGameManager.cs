@@ -32,7 +32,7 @@ namespace AssetBundleBrowser.AssetBundlePacker
 
             // A loaded pack is replaced only when the requested name differs and the earlier
             // launch did not fail. Otherwise false is returned and nothing is restarted.
-            if (IsReady && GamePackName != gamePackName && IsFailed == false)
+            if (IsReady && GamePackName != gamePackName.ToLower() && IsFailed == false)
             {
                 ShutDown();
                 Launch(gamePackName);

@@ -46,10 +46,11 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Reads and decodes asset files; a file loaded twice gives the same object while it lives.</summary>
+    /// <summary>Reads and decodes asset files; a file loaded twice gives the same object while it lives and is unchanged.</summary>
     internal static class AssetFiles
     {
         static readonly Dictionary<string, List<WeakReference<Object>>> s_loaded = new Dictionary<string, List<WeakReference<Object>>>();
+        static readonly Dictionary<string, DateTime> s_written = new Dictionary<string, DateTime>();
         static readonly Dictionary<(string, Type), string> s_found = new Dictionary<(string, Type), string>();
         static string s_dirsRoot;
         static string[] s_resourceDirs;
@@ -61,6 +62,7 @@ namespace UnityEngine
                 foreach (WeakReference<Object> w in refs)
                     if (w.TryGetTarget(out Object o)) o.m_destroyed = true;
             s_loaded.Clear();
+            s_written.Clear();
             s_found.Clear();
             s_resourceDirs = null;
         }
@@ -76,6 +78,10 @@ namespace UnityEngine
         {
             string path = Resolve(fullPath, false);
             if (path == null) return null;
+            // A file written since it was read is read again, as the editor reimports it.
+            DateTime written = File.GetLastWriteTimeUtc(path);
+            if (s_written.TryGetValue(path, out DateTime read) && read != written) s_loaded.Remove(path);
+            s_written[path] = written;
             if (s_loaded.TryGetValue(path, out List<WeakReference<Object>> refs))
                 foreach (WeakReference<Object> w in refs)
                     if (w.TryGetTarget(out Object o) && o != null && type.IsInstanceOfType(o)) return o;
@@ -230,7 +236,8 @@ namespace UnityEngine
             }
         }
 
-        // A reference to an engine object: written as Unity writes it; read from a prefab path string.
+        // A reference to an engine object: written as Unity writes it; read from a string, the path of an
+        // object in the prefab or an asset file's "Assets/..." path.
         sealed class ObjectReference : JsonConverter
         {
             readonly GameObject m_root;

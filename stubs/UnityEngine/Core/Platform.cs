@@ -47,7 +47,6 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static string version => "1.0";
         public static string identifier => "com.DefaultCompany.Game";
-        public static SystemLanguage systemLanguage => StandIn.Language;
 
         /// <summary>Records the address; nothing is opened.</summary>
         public static void OpenURL(string url) => StandIn.OpenedUrls.Add(url);

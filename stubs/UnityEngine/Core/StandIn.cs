@@ -16,7 +16,6 @@ namespace UnityEngine
         static string s_dataPath, s_persistentDataPath;
         static bool? s_isEditor, s_isDebugBuild;
         static int s_screenWidth, s_screenHeight;
-        static SystemLanguage? s_language;
         static IDictionary<string, string> s_webHosts;
 
         public static readonly List<string> Logs = new List<string>();
@@ -78,12 +77,6 @@ namespace UnityEngine
             string[] wh = (Env("UNITY_SCREEN") ?? "1920x1080").Split('x');
             s_screenWidth = int.Parse(wh[0]);
             s_screenHeight = int.Parse(wh[1]);
-        }
-
-        public static SystemLanguage Language
-        {
-            get => s_language ??= Enum.Parse<SystemLanguage>(Env("UNITY_LANGUAGE") ?? "English", true);
-            set => s_language = value;
         }
 
         /// <summary>Host name to "ip:port" (UNITY_WEB_HOSTS "a.example=127.0.0.1:8090,...").</summary>
