@@ -92,7 +92,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SwapsTexturesAndSavesTheResultUpright()
+        public void SwapsTexturesAndSavesTheStrokesUpright()
         {
             CanvasUtil canvas = Canvas();
             // 16×8, bottom half green, top half yellow.
@@ -103,18 +103,31 @@ namespace Game.Tests
             WriteBytes("Assets/Game/G1/Textures/main.png", picture.EncodeToPNG());
             WriteBytes("Assets/Game/G1/Textures/target.png", Png(4, 4, new Color32(9, 9, 9, 255)));
             WriteFile("Assets/Game/G1/Shader/CanvasCleanEffectSave.shader", "Shader \"Custom/CanvasCleanEffectSave\" {}");
+            WriteFile("Assets/Game/G1/Shader/CanvasDrawColorWithAlphaAddEffectSave.shader", "Shader \"Custom/CanvasDrawColorWithAlphaAddEffectSave\" {}");
 
             canvas.SetMainTexture("Textures/main.png");
             canvas.SetTargetTexture("Textures/target.png");
             Assert.Equal(16, canvas.CanvasMaterial.GetTexture("_MainTex").width);
             Assert.Equal(4, canvas.CanvasMaterial.GetTexture("_TargetTex").width);
 
-            var saved = new Texture2D(16, 8);
-            canvas.Save2Texture(ref saved);
-            Assert.Equal(pixels, saved.GetPixels32());
-            var result = new Texture2D(16, 8);
-            canvas.SaveResultToTexture(ref result);
-            Assert.Equal(pixels, result.GetPixels32());
+            // 32-px strokes on the 256-px draw layer; each covers saved pixels (3, 5), (4, 5) or (11, 1), (12, 1).
+            canvas.DrawPoint(RayAt(0.25f, 0.75f), Blue, new Vector2(4, 4));
+            canvas.DrawPoint(RayAt(0.75f, 0.25f), Color.red, new Vector2(4, 4));
+            foreach (string shader in new[] { CanvasUtil.mCanvasCleanEffectSaveShader, "Custom/CanvasDrawColorWithAlphaAddEffectSave" })
+            {
+                // The clean effect shows the target under the strokes; the other save shows their colours.
+                bool clean = shader == CanvasUtil.mCanvasCleanEffectSaveShader;
+                var expected = (Color32[])pixels.Clone();
+                expected[83] = expected[84] = clean ? new Color32(9, 9, 9, 255) : Painted;
+                expected[27] = expected[28] = clean ? new Color32(9, 9, 9, 255) : new Color32(255, 0, 0, 255);
+                canvas.SaveTextureShader = shader;
+                var saved = new Texture2D(16, 8);
+                canvas.Save2Texture(ref saved);
+                Assert.Equal(expected, saved.GetPixels32());
+                var result = new Texture2D(16, 8);
+                canvas.SaveResultToTexture(ref result);
+                Assert.Equal(expected, result.GetPixels32());
+            }
         }
 
         [Theory]

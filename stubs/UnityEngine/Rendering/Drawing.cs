@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): plain working replacement, not Unity's code.
 // A CPU renderer for the few immediate calls the code makes: GL pixel matrices, GL.Clear and
-// Graphics.DrawTexture into RenderTexture.active.
+// Graphics.DrawTexture into RenderTexture.active, composing a material's draw layer (_DrawTex) as
+// the canvas shaders do.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -54,15 +55,18 @@ namespace UnityEngine
         // GL pixel matrix. The rect's yMin side shows the texture's top row (v = 1), so with
         // LoadPixelMatrix(0, w, h, 0) the picture is upright. Nearest sampling, tinted by
         // material.color; alpha over, or replace when the material's shader says Blend One Zero / Off.
-        // A null texture draws as white.
+        // A null texture draws as white. A material's _DrawTex (the strokes) lies over the texture
+        // by its alpha, sampled at the same place; under the clean effect's save shader
+        // (Custom/CanvasCleanEffectSave) the strokes show _TargetTex instead of their colour, and
+        // only when _BeginDraw is 1, the one switch that shader has.
         public static void DrawTexture(Rect screenRect, Texture texture, Material mat = null)
         {
             RenderTexture target = RenderTexture.active;
             if (target == null || screenRect.width == 0 || screenRect.height == 0) return;
             Color32[] dst = target.Pixels;
-            Color32[] src = texture != null ? texture.DrawPixels : null;
-            int tw = texture != null ? texture.width : 1, th = texture != null ? texture.height : 1;
             Color tint = mat != null ? mat.color : new Color(1, 1, 1, 1);
+            bool clean = mat != null && mat.shader != null && mat.shader.name == "Custom/CanvasCleanEffectSave";
+            Texture draw = mat != null && (!clean || mat.GetFloat("_BeginDraw") == 1) ? mat.GetTexture("_DrawTex") : null;
             bool replace = mat != null && mat.shader != null && mat.shader.m_Replace;
             float[] m = GL.Current(target);
             int w = target.width, h = target.height;
@@ -71,15 +75,19 @@ namespace UnityEngine
                 float y = m[2] + (py + 0.5f) * (m[3] - m[2]) / h;
                 float fy = (y - screenRect.y) / screenRect.height;
                 if (fy < 0 || fy >= 1) continue;
-                int ty = Mathf.Clamp((int)((1 - fy) * th), 0, th - 1);
                 for (int px = 0; px < w; px++)
                 {
                     float x = m[0] + (px + 0.5f) * (m[1] - m[0]) / w;
                     float fx = (x - screenRect.x) / screenRect.width;
                     if (fx < 0 || fx >= 1) continue;
-                    int tx = Mathf.Clamp((int)(fx * tw), 0, tw - 1);
-                    Color32 s = src != null ? src[ty * tw + tx] : new Color32(255, 255, 255, 255);
+                    Color32 s = Sample(texture, fx, fy);
                     float sr = s.r / 255f * tint.r, sg = s.g / 255f * tint.g, sb = s.b / 255f * tint.b, sa = s.a / 255f * tint.a;
+                    if (draw != null)
+                    {
+                        Color32 d = Sample(draw, fx, fy), l = clean ? Sample(mat.GetTexture("_TargetTex"), fx, fy) : new Color32(d.r, d.g, d.b, 255);
+                        float k = d.a / 255f;
+                        sr += (l.r / 255f - sr) * k; sg += (l.g / 255f - sg) * k; sb += (l.b / 255f - sb) * k; sa += (l.a / 255f - sa) * k;
+                    }
                     int i = py * w + px;
                     if (!replace)
                     {
@@ -93,6 +101,14 @@ namespace UnityEngine
                     dst[i] = ToColor32(sr, sg, sb, sa);
                 }
             }
+        }
+
+        // The texture's pixel at (fx, fy) of the rect, nearest, fy = 0 at the top row; white for null.
+        static Color32 Sample(Texture t, float fx, float fy)
+        {
+            if (t == null) return new Color32(255, 255, 255, 255);
+            int tx = Mathf.Clamp((int)(fx * t.width), 0, t.width - 1), ty = Mathf.Clamp((int)((1 - fy) * t.height), 0, t.height - 1);
+            return t.DrawPixels[ty * t.width + tx];
         }
 
         internal static void Fill(RenderTexture rt, int x0, int y0, int w, int h, Color c)

@@ -112,6 +112,12 @@ namespace UnityEngine
         {
             m_Floats[name] = value;
         }
+
+        public float GetFloat(string name)
+        {
+            float f;
+            return m_Floats.TryGetValue(name, out f) ? f : 0;
+        }
     }
 
     public class Renderer : Component
