@@ -265,6 +265,13 @@ namespace XLua
                 PushFunction(s, L2 => CallMethod(L2, methods, isStatic));
                 return 2;
             }
+            EventInfo ev = type.GetEvent(key, flags | BindingFlags.FlattenHierarchy);
+            if (ev != null)
+            {
+                s.PushInteger(1);
+                PushFunction(s, L2 => AddOrRemove(L2, ev, isStatic));
+                return 2;
+            }
             FieldInfo field = FindField(type, key, flags);
             if (field != null && field.IsLiteral)
             {
@@ -393,6 +400,23 @@ namespace XLua
                 return n;
             }
             return LuaDLL.Lua.luaL_error(L, "invalid arguments to " + methods[0].DeclaringType.Name + "." + methods[0].Name);
+        }
+
+        // An event as a function taking (obj, op, fn), a static one (op, fn): '+' adds fn as the
+        // event's delegate type, '-' removes it (ToDelegate gives the same delegate for the same fn).
+        int AddOrRemove(IntPtr L, EventInfo ev, bool isStatic)
+        {
+            KLua s = State(L);
+            object target = isStatic ? null : Receiver(s);
+            int op = isStatic ? 1 : 2;
+            Delegate d = s.GetTop() == op + 1 ? ToObject(s, op + 1, ev.EventHandlerType) as Delegate : null;
+            if (d != null && ToText(s, op) == "+")
+                ev.AddEventHandler(target, d);
+            else if (d != null && ToText(s, op) == "-")
+                ev.RemoveEventHandler(target, d);
+            else
+                return LuaDLL.Lua.luaL_error(L, "invalid arguments to " + ev.DeclaringType.Name + "." + ev.Name);
+            return 0;
         }
 
         int Construct(Type type, IntPtr L)

@@ -68,6 +68,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MainLuaAddsAProjectEventHandlerAndRemovesIt()
+        {
+            var tween = new GameObject("Tween").AddComponent<TweenerEventDelegate>();
+            LuaEnv env = XLuaManagerMain.Instance.GetLuaEnv();
+            env.Global.Set("tween", tween);
+            env.DoString("names = '' function onFinish(go) names = names .. go.name return true end tween:OnTweenerFinished('+', onFinish)");
+            tween.OnPlayedFinished(tween.gameObject);
+            env.DoString("tween:OnTweenerFinished('-', onFinish)");
+            tween.OnPlayedFinished(tween.gameObject);
+            Assert.Equal("Tween", Lua(env, "return names"));
+        }
+
+        [Fact]
         public void MainSafeDoStringLogsOnlyWhenAsked()
         {
             XLuaManagerMain manager = XLuaManagerMain.Instance;
