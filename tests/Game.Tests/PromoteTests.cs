@@ -171,6 +171,7 @@ namespace Game.Tests
             manager.DoInit();
             var button = manager.UIScript.MoreGameButton;
             var defaultIcon = button.DefaultIcon;
+            Assert.NotNull(defaultIcon);
             StepUntil(() => manager.GetTexAction() != null);
             Assert.False(manager.Show().UIScript.MoreGameButton.gameObject.activeSelf);
             Serve(1, 1);
