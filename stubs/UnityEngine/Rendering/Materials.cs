@@ -113,7 +113,7 @@ namespace UnityEngine
             m_Floats[name] = value;
         }
 
-        public float GetFloat(string name)
+        internal float GetFloat(string name)
         {
             float f;
             return m_Floats.TryGetValue(name, out f) ? f : 0;
