@@ -226,11 +226,13 @@ public class DynamicAsset : MonoBehaviour
 
     /// <summary>
     /// The reference to the previous path is released before the new texture is fetched, so the
-    /// count for currentPath drops before GetTexture adds one for the new path. isForceReload is
-    /// not read here.
+    /// count for currentPath drops before GetTexture adds one for the new path. A reload on an
+    /// unchanged path releases the held reference after GetTexture has added one, so the count is
+    /// as it was and never reaches 0 in between. isForceReload is not read here.
     /// </summary>
     void LoadImage(bool isAssetReady, bool isPathReady, bool isForceReload)
     {
+        string heldPath = currentPath;
         if (isAssetReady)
         {
             if (string.IsNullOrEmpty(assetData.path))
@@ -238,8 +240,6 @@ public class DynamicAsset : MonoBehaviour
                 Debug.LogError("Missing Path: " + assetData.name, assetData);
                 return;
             }
-            // When the path is unchanged nothing is released, yet GetTexture below still adds a
-            // reference for the same path.
             if (Application.isPlaying && currentPath != assetData.path)
             {
                 DynamicAssetManager.Instance.RemoveTexture(currentPath, textureWriteEnable);
@@ -259,6 +259,10 @@ public class DynamicAsset : MonoBehaviour
         // the unchanged currentPath.
         mTexture = DynamicAssetManager.Instance.GetTexture(currentPath, textureWriteEnable,
             gameObject.GetHierarchyPath());
+        if (Application.isPlaying && heldPath == currentPath)
+        {
+            DynamicAssetManager.Instance.RemoveTexture(currentPath, textureWriteEnable);
+        }
     }
 
     /// <summary>

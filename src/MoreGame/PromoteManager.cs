@@ -453,15 +453,12 @@ namespace MoreGame{
         
 
         /// <summary>
-        /// Downloads only when the URL is already in the map and its cached file is no longer
-        /// valid. A URL not in the map is not requested here.
+        /// Downloads a URL that is not in the map or whose cached file is no longer valid. A valid
+        /// cached file is not fetched again.
         /// </summary>
         IEnumerator RequestImage(string url,Action<Texture2D,string> callback){
-            if(mCachedTextures.ContainsKey(url)){
-                var path = mCachedTextures[url];
-                if(!C.IsCacheValid(path)){
-                    yield return Requests.RequestImage(url,callback);
-                }
+            if(!mCachedTextures.ContainsKey(url) || !C.IsCacheValid(mCachedTextures[url])){
+                yield return Requests.RequestImage(url,callback);
             }
             yield return null;
         }

@@ -62,6 +62,9 @@ namespace Game.Tests
             Assert.Same(texture, mat.mainTexture);
             Assert.Contains("References: 3 <-- ", DynamicAssetManager.Instance.LogStatusInfo());
             Assert.Contains(Sheet, DynamicAssetManager.Instance.LogStatusInfo());
+            // A forced reload on the same path keeps the count.
+            raw.LoadTexture(true);
+            Assert.Contains("References: 3 <-- ", DynamicAssetManager.Instance.LogStatusInfo());
 
             image.spriteName = "icon";
             Assert.Equal(new Rect(0, 0, 8, 8), image.GetComponent<Image>().sprite.rect);
@@ -72,8 +75,13 @@ namespace Game.Tests
             StandIn.Step();
             Assert.Contains("References: 2 <-- ", DynamicAssetManager.Instance.LogStatusInfo());
             Assert.True(texture != null);
-            UnityEngine.Object.Destroy(raw.gameObject);
             UnityEngine.Object.Destroy(mesh.gameObject);
+            StandIn.Step();
+            // The last user's reload does not let its texture go.
+            raw.LoadTexture(true);
+            StandIn.Step();
+            Assert.True(texture != null);
+            UnityEngine.Object.Destroy(raw.gameObject);
             StandIn.Step();
             StandIn.Step();
             Assert.True(texture == null);

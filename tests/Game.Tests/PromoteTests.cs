@@ -70,8 +70,6 @@ namespace Game.Tests
             Assert.All(tables, t => Assert.Equal(70, t.icon.width));
             Assert.Equal("Install", tables[0].buttonText);
             Assert.Equal(70, manager.GetTexAction().icon.width);
-            // The interstitial picture is fetched when first asked for.
-            Assert.Null(manager.GetInterstitialInfo().interstitial);
             StepUntil(() => Cached("land.png"));
             var inter = manager.GetInterstitialInfo();
             Assert.Equal(160, inter.interstitial.width);
@@ -199,10 +197,11 @@ namespace Game.Tests
             Pictures();
             var manager = PromoteManager.Instance;
             manager.DoInit();
-            StepUntil(() => manager.GetInterstitialInfo() != null);
-            StepUntil(() => Cached(width > height ? "land.png" : "port.png"));
+            // One cycle on an empty cache fetches the picture ahead, so the first call opens it.
+            StepUntil(() => Requests().Count(l => l.Contains("/v0827")) == 2, 15);
             manager.ShowInterstitial();
             var panel = Object.FindObjectOfType<InterstitialUIScript>();
+            Assert.Single(Requests(), l => l.StartsWith(width > height ? "GET /land.png" : "GET /port.png"));
             var rect = (RectTransform)panel.transform;
             manager.ShowInterstitial();
             Assert.Single(rect.parent.GetComponentsInChildren<InterstitialUIScript>());
