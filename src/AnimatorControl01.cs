@@ -34,11 +34,12 @@ public class AnimatorControl01 : AnimatorControlBase
 			m_curTime += 1;
 			//播放完成回调
 			bool result = SuperOnOncePlayFinish();
-			// A handler that returns true takes over and stops the animator without counting
-			// towards m_loopTime.
+			// A handler that returns true takes over: the state is rewound, so the finished pass is
+			// not seen again next frame, and the animator stops without the all-finish check.
 			if (result)
 			{
 				//如果有其他处理
+				m_animator.Play(m_stateName,0,0);
 				StopAnimator();
 			}else
 			{

@@ -109,8 +109,8 @@ namespace Game.Tests
         public void AnimatorControl01OnceHandlerReturningTrueStopsIt()
         {
             AnimatorControl01 control = Looper(out Animator animator);
-            int all = 0;
-            control.OnOncePlayFinish += s => true;
+            int once = 0, all = 0;
+            control.OnOncePlayFinish += s => { once++; return true; };
             control.OnAllPlayFinish += s => { all++; return false; };
 
             StandIn.RunFor(0.2f);
@@ -118,6 +118,8 @@ namespace Game.Tests
             StandIn.RunFor(0.2f);
             Assert.Equal(0f, animator.speed);
             Assert.Equal(0, all);
+            StandIn.RunFor(0.5f);               // stopped: the finished pass is not counted again
+            Assert.Equal(1, once);
         }
 
         // Awake reads the fields, so they are set while the object is inactive.
