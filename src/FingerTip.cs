@@ -305,8 +305,8 @@ public class FingerTip : MonoBehaviour
         {
             return;
         }
-        // Restoring the hand pose and panel alpha is needed because a previous HandDisappear clip
-        // or a fade in AniFinishPlayList can leave the hand moved or transparent.
+        // Restoring the hand pose, hand alpha and panel alpha is needed because a previous
+        // HandDisappear clip or a fade in AniFinishPlayList can leave the hand moved or transparent.
         if (resetHandPosition)
         {
             GameObject hand = GameUtils.FindGameObjectByName(gameObject, "Hand");
@@ -314,6 +314,11 @@ public class FingerTip : MonoBehaviour
             {
                 hand.transform.localPosition = m_handsPosition;
                 hand.transform.localEulerAngles = m_handsAngles;
+                UISprite handSprite = hand.GetComponent<UISprite>();
+                if (handSprite)
+                {
+                    handSprite.alpha = 1;
+                }
             }
             UIPanel panle = gameObject.GetComponent<UIPanel>();
             if (panle && m_antoResetPanelAlpha)
@@ -549,7 +554,8 @@ public class FingerTip : MonoBehaviour
 
     /// <summary>
     /// In a play list, each entry moves to finishGo, optionally fades the hand, then moves to the
-    /// next entry's go and plays its clip. If a clip name repeats, the last match wins.
+    /// next entry's go and plays its clip. If a clip name repeats, the last match and its follower
+    /// win, so a name repeated by the last entry ends the list there.
     /// </summary>
     public virtual void AniFinishPlayList(string clipName)
     {
@@ -561,7 +567,8 @@ public class FingerTip : MonoBehaviour
             if(m_moveList[i].clipName == clipName)
             {
                 current = m_moveList[i];
-
+                // The follower goes with the match, so a last match at the list's end has none.
+                next = null;
                 if (i + 1 < m_moveList.Count)
                 {
                     next = m_moveList[i + 1];
@@ -661,7 +668,7 @@ public class FingerTip : MonoBehaviour
                 {
                     // A fadeOutHandTime below 0 means the hand stays visible at finishGo; 0 or
                     // more fades its alpha to 0 over that many seconds before the next step. The
-                    // next PlayAnimation resets panel alpha but not this sprite color.
+                    // next PlayAnimation resets panel alpha and this sprite's alpha.
                     if (current.fadeOutHandTime >= 0 && hand)
                     {
                         DOTween.Kill(hand);

@@ -174,6 +174,15 @@ namespace Game.Tests
             Assert.Equal(Vector3.zero, go.transform.localPosition);
             Assert.Equal(Vector3.zero, go.transform.localScale);
             Assert.True(tip.m_updateOpen);
+
+            // The next cycle shows the faded hand again; a last entry repeating a name ends the list.
+            tip.m_moveList.Add(new FingerTip.MoveToGameObject { clipName = "HandMove", go = Spot("Back", 100, 0) });
+            allFinished = null;
+            tip.Play();
+            Assert.Equal(1, hand.color.a);
+            StandIn.RunFor(2);
+            Assert.Equal("HandMove", allFinished);
+            Assert.False(animation.isPlaying);
         }
     }
 }
