@@ -41,11 +41,12 @@ public class AnimationControlBase : MonoBehaviour
 				//设置完成回调
 				AnimationEvent fun = new AnimationEvent();
 				// Fires at the clip's last frame and calls SuperOnOncePlayFinish by name. AddEvent
-				// changes the shared clip, so the event is added again each time Awake runs.
+				// changes the shared clip, so the event is added only if no earlier Awake added it.
 				fun.functionName = "SuperOnOncePlayFinish";
 				fun.time = aniState.clip.length;
 				fun.stringParameter = aniState.clip.name;
-				aniState.clip.AddEvent(fun);
+				if (!System.Array.Exists(aniState.clip.events, e => e.functionName == fun.functionName && e.time == fun.time))
+					aniState.clip.AddEvent(fun);
 			}
 		}
 	}
@@ -73,7 +74,7 @@ public class AnimationControlBase : MonoBehaviour
 	public virtual bool StartAnimation(string clipName = "")
 	{
 		// Fails when there is no Animation component, or when no name is given and there is no
-		// fallback clip.
+		// fallback clip, or when the fallback names no clip.
 		if(!m_animation || ((string.Empty == clipName) && (0 >= m_animationNameArray.Count)))
 		{
 			return false;
@@ -93,6 +94,11 @@ public class AnimationControlBase : MonoBehaviour
 			// An unknown or empty name falls back to the first collected clip.
 			playName = m_animationNameArray[0];
 			aniState = m_animation[playName];
+		}
+
+		if (!aniState)
+		{
+			return false;
 		}
 
 		m_animation.Play(playName);

@@ -180,8 +180,8 @@ public class FingerTip : MonoBehaviour
     protected void SuperAwake()
     {
         // Appends an event at the clip's last frame that calls AniFinish with the clip name;
-        // returns false when the clip is missing so absent clips are skipped. Each call adds
-        // another event, so running this twice on the same clip makes AniFinish fire twice.
+        // returns false when the clip is missing so absent clips are skipped. The clip is shared,
+        // so the event is added only if no earlier Awake added it.
         Func<string, string, bool> func = (strClip, funName)=>
         {
             AnimationClip clip = m_animation.GetClip(strClip);
@@ -193,7 +193,10 @@ public class FingerTip : MonoBehaviour
             _animationEvent.functionName = funName;
             _animationEvent.time = clip.length;//时间是动画播放到的时刻，这里我选择指定动画最后时刻
             _animationEvent.stringParameter = strClip; //参数也是自定义的，需要的话可以设置成int，float等等
-            clip.AddEvent(_animationEvent);
+            if (!Array.Exists(clip.events, e => e.functionName == funName && e.time == clip.length))
+            {
+                clip.AddEvent(_animationEvent);
+            }
             return true;
         };
 

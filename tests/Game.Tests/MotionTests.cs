@@ -86,6 +86,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnimationControlsSharingAClipEndOncePerPass()
+        {
+            AnimationClip wave = Clip("Wave", 0.5f);
+            AnimationControlBase control = null;
+            foreach (string name in new[] { "Bird", "Bird (1)" })
+            {
+                var go = new GameObject(name);
+                go.AddComponent<Animation>().AddClip(wave, "Wave");
+                control = go.AddComponent<AnimationControlBase>();
+            }
+            int ends = 0;
+            control.OnOncePlayFinish += s => { ends++; return false; };
+
+            Assert.True(control.StartAnimation());
+            StandIn.RunFor(0.6f);
+            Assert.Equal(1, ends);
+        }
+
+        [Fact]
         public void AnimatorControl01LoopsThenRaisesAllFinishResetsAndStops()
         {
             AnimatorControl01 control = Looper(out Animator animator);

@@ -21,6 +21,9 @@ namespace UnityEngine
         // Unity computes the length from the curves; this stand-in has none, so it is set directly.
         public float length { get; set; }
 
+        // A copy of the clip's events, as Unity returns.
+        public AnimationEvent[] events => m_Events.ToArray();
+
         public void AddEvent(AnimationEvent evt)
         {
             m_Events.Add(evt);
