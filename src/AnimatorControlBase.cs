@@ -66,8 +66,16 @@ public class AnimatorControlBase : MonoBehaviour
             m_animator.speed = 0.0f;
 
             // Reads the clip on layer 0 at Awake; this throws if the controller has no clip
-            // playing there, so an Animator here needs a default state with a clip.
-            m_fristAnimationName = m_animator.GetCurrentAnimatorClipInfo(0)[0].clip.name;
+            // playing there, so an Animator here needs a default state with a clip. An animator
+            // that has not evaluated a first frame yet reports no clip, so a zero-length Update
+            // evaluates it first.
+            AnimatorClipInfo[] clipInfo = m_animator.GetCurrentAnimatorClipInfo(0);
+            if ( 0 == clipInfo.Length )
+            {
+                m_animator.Update( 0.0f );
+                clipInfo = m_animator.GetCurrentAnimatorClipInfo(0);
+            }
+            m_fristAnimationName = clipInfo[0].clip.name;
             // An empty m_stateName in the inspector falls back to the first clip's name.
             if ( string.Empty == m_stateName )
             {

@@ -205,13 +205,14 @@ namespace UnityEngine
         RuntimeAnimatorController m_Controller;
         AnimationClip m_State;
         float m_Time;
+        bool m_Evaluated;
 
         public float speed { get; set; } = 1;
 
         public RuntimeAnimatorController runtimeAnimatorController
         {
             get { return m_Controller; }
-            set { m_Controller = value; m_State = null; m_Time = 0; }
+            set { m_Controller = value; m_State = null; m_Time = 0; m_Evaluated = false; }
         }
 
         // The current state's clip; the controller's first clip until another state is played.
@@ -255,6 +256,7 @@ namespace UnityEngine
             float from = m_Time;
             float to = from + deltaTime * speed;
             m_Time = to;
+            m_Evaluated = true;
             clip.FireEvents(gameObject, from, to, () => this && m_State == clip && m_Time == to);
         }
 
@@ -269,10 +271,11 @@ namespace UnityEngine
             return clip == null ? new AnimatorStateInfo() : new AnimatorStateInfo(m_Time, clip.length);
         }
 
+        // Empty, as in Unity, until the animator has evaluated a first frame (an Update).
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
             AnimationClip clip = Current;
-            return clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo(clip) };
+            return clip == null || !m_Evaluated ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo(clip) };
         }
     }
 }
