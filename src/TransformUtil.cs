@@ -114,9 +114,13 @@ public class TransformUtil : MonoBehaviour
     public virtual void RestoreSavedTransform(float t=0f,bool depth = true,bool doKill = true, EventRestoreTransformFinish call=null)
     {
 
-        // Kills tweens targeting this GameObject so a running tween does not fight the restore.
+        // Kills tweens on this GameObject or its transform, this component's own sequences
+        // (id this GameObject) included, so a running tween does not fight the restore.
         if(doKill)
+        {
             DG.Tweening.DOTween.Kill(this.gameObject);
+            DG.Tweening.DOTween.Kill(this.transform);
+        }
 
         if(t<=0)
         {
@@ -126,7 +130,7 @@ public class TransformUtil : MonoBehaviour
         }
         else
         {
-            Sequence s = DOTween.Sequence();
+            Sequence s = DOTween.Sequence().SetId(this.gameObject);
 
             s.Append(
                 this.transform.DOLocalMove(
@@ -254,10 +258,13 @@ public class TransformUtil : MonoBehaviour
     public void ScaleAnimationFromSave(Vector3 scaleFromSave1, Vector3 scaleFromSave2, float t1, float t2,bool stopAll = true)
     {
        if(stopAll)
+       {
             DOTween.Kill(this.gameObject);
+            DOTween.Kill(this.transform);
+       }
 
     
-        Sequence s = DOTween.Sequence();
+        Sequence s = DOTween.Sequence().SetId(this.gameObject);
 
         s.Append(this.transform.DOScale(GameUtils.VectorMulVector1st(m_savedScale,scaleFromSave1),t1));
         s.Append(this.transform.DOScale(GameUtils.VectorMulVector1st(m_savedScale,scaleFromSave2),t2));

@@ -193,6 +193,13 @@ namespace Game.Tests
         public void TransformUtilTweenedRestoreEndsOnTheSavedPoseThenCallsBack()
         {
             TransformUtil util = Card(out UIWidget card, out _);
+            // A scale animation replaces a running one; a restore replaces a running scale animation.
+            util.ScaleAnimationFromSave(new Vector3(3, 3, 3), new Vector3(4, 4, 4), 1, 1);
+            StandIn.RunFor(0.1f);
+            util.ScaleAnimationFromSave(Vector3.one, new Vector3(0.5f, 0.5f, 0.5f), 0.1f, 0.1f);
+            StandIn.RunFor(0.3f);
+            Assert.Equal(Vector3.one, util.transform.localScale);
+            util.ScaleAnimationFromSave(new Vector3(3, 3, 3), new Vector3(4, 4, 4), 1, 1);
             Disturb(util);
             card.depth = 50;
             int calls = 0;
