@@ -675,7 +675,7 @@ public class FingerTip : MonoBehaviour
                     if (current.fadeOutHandTime >= 0 && hand)
                     {
                         DOTween.Kill(hand);
-                        DOTween.ToAlpha(() => hand.color, x => hand.color = x, 0, current.fadeOutHandTime)
+                        DOTween.ToAlpha(() => hand.color, x => hand.color = x, 0, current.fadeOutHandTime).SetId(hand)
                         .OnComplete(() =>
                         {
                             playNext();
@@ -693,7 +693,7 @@ public class FingerTip : MonoBehaviour
                 if (current.fadeOutHandTime >= 0 && hand)
                 {
                     DOTween.Kill(hand);
-                    DOTween.ToAlpha(() => hand.color, x => hand.color = x, 0, current.fadeOutHandTime)
+                    DOTween.ToAlpha(() => hand.color, x => hand.color = x, 0, current.fadeOutHandTime).SetId(hand)
                     .OnComplete(() =>
                     {
                         playNext();
@@ -708,7 +708,7 @@ public class FingerTip : MonoBehaviour
         else if(current.fadeOutHandTime >= 0 && hand)
         {
             DOTween.Kill(hand);
-            DOTween.ToAlpha(() => hand.color, x => hand.color = x, 0, current.fadeOutHandTime)
+            DOTween.ToAlpha(() => hand.color, x => hand.color = x, 0, current.fadeOutHandTime).SetId(hand)
             .OnComplete(() =>
             {
                 playNext();
@@ -729,9 +729,10 @@ public class FingerTip : MonoBehaviour
     /// <param name="closeUpdate">是否停止循环</param>
     public virtual void Stop(bool resetTime = true, bool closeUpdate = true)
     {
-        // Kills any pending move tween first so its completion callback cannot restart a clip
-        // after the stop.
+        // Kills any pending move tween and hand fade first so its completion callback cannot
+        // restart a clip after the stop.
         DOTween.Kill(transform);
+        DOTween.Kill(GameUtils.GetComponent<UISprite>(gameObject, "Hand"));
         if (m_animation)
         {
             m_animation.Stop();
