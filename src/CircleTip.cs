@@ -107,7 +107,11 @@ public class CircleTip : MonoBehaviour
             evt.functionName = funName;
             evt.time         = clip.length;
             evt.stringParameter = strClip;
-            clip.AddEvent( evt );
+            // The clip is shared, so the event is added only if no earlier Awake added it.
+            if ( !System.Array.Exists( clip.events, e => e.functionName == funName && e.time == clip.length ) )
+            {
+                clip.AddEvent( evt );
+            }
             return true;
         };
 
