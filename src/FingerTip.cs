@@ -180,8 +180,8 @@ public class FingerTip : MonoBehaviour
     protected void SuperAwake()
     {
         // Appends an event at the clip's last frame that calls AniFinish with the clip name;
-        // returns false when the clip is missing so absent clips are skipped. Each call adds
-        // another event, so running this twice on the same clip makes AniFinish fire twice.
+        // returns false when the clip is missing so absent clips are skipped. The clip is shared,
+        // so the event is added only if no earlier Awake added it.
         Func<string, string, bool> func = (strClip, funName)=>
         {
             AnimationClip clip = m_animation.GetClip(strClip);
@@ -193,7 +193,10 @@ public class FingerTip : MonoBehaviour
             _animationEvent.functionName = funName;
             _animationEvent.time = clip.length;//时间是动画播放到的时刻，这里我选择指定动画最后时刻
             _animationEvent.stringParameter = strClip; //参数也是自定义的，需要的话可以设置成int，float等等
-            clip.AddEvent(_animationEvent);
+            if (!Array.Exists(clip.events, e => e.functionName == funName && e.time == clip.length))
+            {
+                clip.AddEvent(_animationEvent);
+            }
             return true;
         };
 
@@ -305,8 +308,8 @@ public class FingerTip : MonoBehaviour
         {
             return;
         }
-        // Restoring the hand pose and panel alpha is needed because a previous HandDisappear clip
-        // or a fade in AniFinishPlayList can leave the hand moved or transparent.
+        // Restoring the hand pose, hand alpha and panel alpha is needed because a previous
+        // HandDisappear clip or a fade in AniFinishPlayList can leave the hand moved or transparent.
         if (resetHandPosition)
         {
             GameObject hand = GameUtils.FindGameObjectByName(gameObject, "Hand");
@@ -314,6 +317,11 @@ public class FingerTip : MonoBehaviour
             {
                 hand.transform.localPosition = m_handsPosition;
                 hand.transform.localEulerAngles = m_handsAngles;
+                UISprite handSprite = hand.GetComponent<UISprite>();
+                if (handSprite)
+                {
+                    handSprite.alpha = 1;
+                }
             }
             UIPanel panle = gameObject.GetComponent<UIPanel>();
             if (panle && m_antoResetPanelAlpha)
@@ -549,7 +557,8 @@ public class FingerTip : MonoBehaviour
 
     /// <summary>
     /// In a play list, each entry moves to finishGo, optionally fades the hand, then moves to the
-    /// next entry's go and plays its clip. If a clip name repeats, the last match wins.
+    /// next entry's go and plays its clip. If a clip name repeats, the last match and its follower
+    /// win, so a name repeated by the last entry ends the list there.
     /// </summary>
     public virtual void AniFinishPlayList(string clipName)
     {
@@ -561,7 +570,8 @@ public class FingerTip : MonoBehaviour
             if(m_moveList[i].clipName == clipName)
             {
                 current = m_moveList[i];
-
+                // The follower goes with the match, so a last match at the list's end has none.
+                next = null;
                 if (i + 1 < m_moveList.Count)
                 {
                     next = m_moveList[i + 1];
@@ -661,11 +671,11 @@ public class FingerTip : MonoBehaviour
                 {
                     // A fadeOutHandTime below 0 means the hand stays visible at finishGo; 0 or
                     // more fades its alpha to 0 over that many seconds before the next step. The
-                    // next PlayAnimation resets panel alpha but not this sprite color.
+                    // next PlayAnimation resets panel alpha and this sprite's alpha.
                     if (current.fadeOutHandTime >= 0 && hand)
                     {
                         DOTween.Kill(hand);
-                        DOTween.ToAlpha(() => hand.color, x => hand.color = x, 0, current.fadeOutHandTime)
+                        DOTween.ToAlpha(() => hand.color, x => hand.color = x, 0, current.fadeOutHandTime).SetId(hand)
                         .OnComplete(() =>
                         {
                             playNext();
@@ -683,7 +693,7 @@ public class FingerTip : MonoBehaviour
                 if (current.fadeOutHandTime >= 0 && hand)
                 {
                     DOTween.Kill(hand);
-                    DOTween.ToAlpha(() => hand.color, x => hand.color = x, 0, current.fadeOutHandTime)
+                    DOTween.ToAlpha(() => hand.color, x => hand.color = x, 0, current.fadeOutHandTime).SetId(hand)
                     .OnComplete(() =>
                     {
                         playNext();
@@ -698,7 +708,7 @@ public class FingerTip : MonoBehaviour
         else if(current.fadeOutHandTime >= 0 && hand)
         {
             DOTween.Kill(hand);
-            DOTween.ToAlpha(() => hand.color, x => hand.color = x, 0, current.fadeOutHandTime)
+            DOTween.ToAlpha(() => hand.color, x => hand.color = x, 0, current.fadeOutHandTime).SetId(hand)
             .OnComplete(() =>
             {
                 playNext();
@@ -719,9 +729,10 @@ public class FingerTip : MonoBehaviour
     /// <param name="closeUpdate">是否停止循环</param>
     public virtual void Stop(bool resetTime = true, bool closeUpdate = true)
     {
-        // Kills any pending move tween first so its completion callback cannot restart a clip
-        // after the stop.
+        // Kills any pending move tween and hand fade first so its completion callback cannot
+        // restart a clip after the stop.
         DOTween.Kill(transform);
+        DOTween.Kill(GameUtils.GetComponent<UISprite>(gameObject, "Hand"));
         if (m_animation)
         {
             m_animation.Stop();
