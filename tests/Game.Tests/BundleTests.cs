@@ -128,11 +128,13 @@ namespace Game.Tests
         [InlineData("unreadable", true)]
         [InlineData("interrupted", true)]
         [InlineData("newAppVersion", true)]
+        [InlineData("noInstalledManifest", false)]
         public void RelaunchCopiesAgainOnlyWhenNeeded(string local, bool copies)
         {
             WriteGame001(2);
             foreach (string file in Directory.GetFiles(PathOf("Assets/StreamingAssets/game001")))
                 WriteBytes("persistent/game001/" + Path.GetFileName(file), File.ReadAllBytes(file));
+            if (local == "noInstalledManifest") File.Delete(Installed("game001", "ResourcesManifest.cfg"));
             WriteFile("persistent/game001/ResourcesPackages.cfg", "{\"Packages\":{}}");
             WriteFile("persistent/game001/ResourcesManifest.cfg", local == "unreadable" ? "not json" : "{\"Version\":" + (local == "older" ? 1 : 2) + "}");
             PlayerPrefs.SetInt("CopyAllInitialFiles_IsFinish", local == "interrupted" ? 0 : 1);
@@ -151,6 +153,17 @@ namespace Game.Tests
             game.FindAllAssetNames("game001_res");
             Assert.False(game.Relaunch("Game001"));
             Assert.True(Held(Installed("game001", "game001_res")));
+        }
+
+        // J12: a bundle held in the cache tier is used, not loaded a second time.
+        [Fact]
+        public void CachedBundleStillLoads()
+        {
+            AssetBundleSubGameManager game = BothReady();
+            game.FindAllAssetNames("game001_res");
+            typeof(AssetBundleBaseGameManager<AssetBundleSubGameManager>).GetMethod("SaveAssetBundleToCache",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(game, null);
+            Assert.Equal("alpha", game.LoadAsset<TextAsset>(SubText).text);
         }
 
         // J11: launch errors.

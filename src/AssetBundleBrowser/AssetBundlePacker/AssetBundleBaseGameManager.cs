@@ -428,9 +428,17 @@ namespace AssetBundleBrowser.AssetBundlePacker
 
 			AssetBundle ret = null;
 
-			// Returns the held bundle instead of loading it again, since Unity refuses a second
-			// load of an already loaded bundle.
-			if (assetbundle_temporary_.ContainsKey(assetbundlename))
+			// Returns the held bundle from any tier instead of loading it again, since Unity
+			// refuses a second load of an already loaded bundle.
+			if (assetbundle_permanent_.ContainsKey(assetbundlename))
+			{
+				ret = assetbundle_permanent_[assetbundlename];
+			}
+			else if (assetbundle_cache_.ContainsKey(assetbundlename))
+			{
+				ret = assetbundle_cache_[assetbundlename];
+			}
+			else if (assetbundle_temporary_.ContainsKey(assetbundlename))
 			{
 				ret = assetbundle_temporary_[assetbundlename];
 			}

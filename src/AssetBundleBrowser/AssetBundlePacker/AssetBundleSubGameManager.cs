@@ -111,12 +111,13 @@ namespace AssetBundleBrowser.AssetBundlePacker
                 ResourcesManifest initial = Common.LoadResourcesManifestByPath(cache_full_name);
                 ResourcesManifest current = Common.LoadResourcesManifestByPath(full_name);
                 // The bundled files are copied again when the local manifest cannot be read or its
-                // version is older than the bundled one.
+                // version is older than the bundled one; without a bundled manifest no version is
+                // compared.
                 if (current == null)
                 {
                     do_initial_copy = true;
                 }
-                else if (current.Data.Version < initial.Data.Version)
+                else if (initial != null && current.Data.Version < initial.Data.Version)
                 {
                     // 增加版本检查，拷贝安装目录下的Assetbundle
                     //current 版本小于 initial时，拷贝Initial文件至目标路径
@@ -125,7 +126,7 @@ namespace AssetBundleBrowser.AssetBundlePacker
                 // 如果  current version == initial version 情况下: 
                 // 如果PlayerPrefs没有设置为1, 则认为从来没有拷贝过initial files，因此需要拷贝initial.
 
-                else if (current.Data.Version == initial.Data.Version
+                else if (initial != null && current.Data.Version == initial.Data.Version
                          && PlayerPrefs.GetInt("CopyAllInitialFiles_IsFinish", 1) == 0)
                 {
                     // CopyAllInitialFiles sets the flag to 0 before copying and to 1 only at the
