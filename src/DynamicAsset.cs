@@ -438,18 +438,20 @@ public class DynamicAsset : MonoBehaviour
                         mOriginalMat = mate;
                     }
                 }
-                // Each call creates a new material instance. The existing key is removed first
-                // because Dictionary.Add throws on a duplicate key.
+                // Each call creates a new material instance. The instance held under the key is
+                // destroyed and the key removed first, because Dictionary.Add throws on a
+                // duplicate key.
                 Material mat = Instantiate(mOriginalMat);
                 mat.SetTexture(nameId, mainTexture);
                 if (mSkeleton.CustomMaterialOverride.ContainsKey(mOriginalMat))
                 {
+                    Destroy(mSkeleton.CustomMaterialOverride[mOriginalMat]);
                     mSkeleton.CustomMaterialOverride.Remove(mOriginalMat);
                 }
                 mSkeleton.CustomMaterialOverride.Add(mOriginalMat, mat);
 
             }
-            else
+            else if (materialIndex >= 0)
             {
                 // This edits the shared material, so every renderer using it shows the new
                 // texture.
@@ -490,12 +492,12 @@ public class DynamicAsset : MonoBehaviour
     }
 
     /// <summary>
-    /// Needs a non-null assetData. Returns null when no entry has the name _spriteName, and the
-    /// failure is logged only at log level.
+    /// Returns null when assetData is null or no entry has the name _spriteName, and the failure
+    /// is logged only at log level.
     /// </summary>
     private Sprite CreateSprite(bool forceReload = false)
     {
-        this.spriteInfo = assetData.sprites.FirstOrDefault(t => t.name == _spriteName);
+        this.spriteInfo = assetData == null ? null : assetData.sprites.FirstOrDefault(t => t.name == _spriteName);
         if (spriteInfo == null)
         {
             Debug.Log("ERROR: Not sprite info set for this with name:" + _spriteName, this.gameObject);

@@ -102,6 +102,46 @@ namespace Game.Tests
             Assert.Same(sprite != null ? sprite : kind == typeof(Slots) ? mat : asset.GetComponent(kind), asset.target);
         }
 
+        // A plain mesh with the default index -1 is left alone; an Image fed by targetPath alone has no sheet to cut.
+        [Fact]
+        public void MeshWithoutIndexAndImageWithoutSheetThrowNothing()
+        {
+            WriteBytes(Sheet, Png(16, 16, new Color32(0, 0, 255, 255)));
+            var mat = new Material((Shader)null);
+            DynamicAsset mesh = User(typeof(MeshRenderer), null, null, mat);
+            mesh.materialIndex = -1;
+            DynamicAsset image = User(typeof(Image), null);
+            mesh.targetPath = image.targetPath = Sheet;
+            StandIn.Step();
+            Assert.Null(mat.mainTexture);
+            Assert.Null(image.GetComponent<Image>().sprite);
+            Assert.Equal(16, image.mainTexture.width);
+            Assert.DoesNotContain(StandIn.Logs, l => l.StartsWith("Exception"));
+        }
+
+        // Each reload on a Spine mesh destroys the material instance it replaces.
+        [Fact]
+        public void SpineMeshReloadDestroysTheReplacedMaterial()
+        {
+            var atlas = ScriptableObject.CreateInstance<SpineAtlasAsset>();
+            var original = new Material((Shader)null);
+            atlas.materials = new[] { original };
+            var go = new GameObject("Spine");
+            go.AddComponent<MeshRenderer>();
+            var skeleton = go.AddComponent<SkeletonAnimation>();
+            skeleton.skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+            skeleton.skeletonDataAsset.atlasAssets = new AtlasAssetBase[] { atlas };
+            DynamicAsset asset = go.AddComponent<DynamicAsset>();
+            asset.materialIndex = 0;
+            asset.assetData = Data(Sheet, 64);
+            asset.LoadTexture();
+            Material first = skeleton.CustomMaterialOverride[original];
+            Assert.Same(asset.mainTexture, first.mainTexture);
+            StandIn.Step();
+            Assert.True(first == null);
+            Assert.True(skeleton.CustomMaterialOverride[original] != null);
+        }
+
         [Fact]
         public void SpineSkeletonSwapLoadsTheNewSheetAndReleasesTheOld()
         {
