@@ -101,7 +101,7 @@ public class DynamicAssetData : ScriptableObject
         {
             mSpriteDict = new Dictionary<string, Sprite>();
         }
-        if (mSpriteDict.ContainsKey(spriteName))
+        if (mSpriteDict.ContainsKey(spriteName) && mSpriteDict[spriteName] && mSpriteDict[spriteName].texture == texture)
         {
             return mSpriteDict[spriteName];
         }
@@ -120,14 +120,15 @@ public class DynamicAssetData : ScriptableObject
             mSpriteDict = new Dictionary<string, Sprite>();
         }
         // spriteInfo.name is read before the null check, so a null spriteInfo fails on that line
-        // instead of returning null.
-        if (mSpriteDict.ContainsKey(spriteInfo.name))
+        // instead of returning null. A cached sprite is kept only while cut from this texture;
+        // otherwise a new one is cut, whatever spriteInfo holds.
+        if (mSpriteDict.ContainsKey(spriteInfo.name) && mSpriteDict[spriteInfo.name] && mSpriteDict[spriteInfo.name].texture == texture)
         {
             return mSpriteDict[spriteInfo.name];
         }
         if (spriteInfo != null)
         {
-            spriteInfo.sprite = spriteInfo.CreateSprite(texture);
+            spriteInfo.sprite = spriteInfo.CreateSprite(texture, true);
             mSpriteDict[spriteInfo.name] = spriteInfo.sprite;
             return spriteInfo.sprite;
         }

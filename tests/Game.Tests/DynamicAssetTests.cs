@@ -225,6 +225,16 @@ namespace Game.Tests
             Sprite whole = info.CreateSprite(texture);
             Assert.Equal(new Rect(0, 0, 64, 64), whole.rect);
             Assert.NotSame(whole, info.CreateSprite(texture, true));
+
+            // The sheet cuts the sprite again for another texture, and for one reloaded after a release.
+            var data = ScriptableObject.CreateInstance<DynamicAssetData>();
+            data.Add("a", new Rect(0, 0, 8, 8));
+            Assert.Same(texture, data.GetSprite("a", texture).texture);
+            var other = new Texture2D(16, 16);
+            Assert.Same(other, data.GetSprite("a", other).texture);
+            UnityEngine.Object.DestroyImmediate(other);
+            var reloaded = new Texture2D(16, 16);
+            Assert.Same(reloaded, data.GetSprite(data.RectAt(0), reloaded).texture);
         }
     }
 }
