@@ -132,8 +132,9 @@ public class DynamicAssetManager : MonoSingleton<DynamicAssetManager>
             if (mCached.ContainsKey(removeKey))
             {
                 textureInfo = mCached[removeKey];
-                // A hit adds a reference here, but only when the texture still exists.
-                if (textureInfo.texture != null)
+                // A hit adds a reference here, but only when the texture still exists and is
+                // returned as it is; a reload below adds its own.
+                if (textureInfo.texture != null && textureInfo.texture.width > 2)
                     textureInfo.count++;
             }
 
