@@ -65,6 +65,7 @@ public class MoreGameButtonScript:MonoBehaviour{
         // Only the button matching the current language is active.
         zh.gameObject.SetActive(isChinese);
         en.gameObject.SetActive(!isChinese);
+        gameObject.SetActive(true);
         return this;
     }
 

@@ -119,6 +119,7 @@ namespace MainApp
                 if (adPic.Count > i)
                 {
                     localAdPicInfo = adPic[i];
+                    localAdPicInfo.subtype = newAdPicInfo.subtype;
                 }
                 else
                 {

@@ -143,6 +143,7 @@ namespace MainApp
 				{
 					resultJson = www.downloadHandler.text;
 				}
+				www.Dispose();
 
 				// An empty body counts as a failure even when the request succeeded.
 				if (!string.IsNullOrEmpty(resultJson))

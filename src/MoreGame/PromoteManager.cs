@@ -129,7 +129,8 @@ namespace MoreGame{
             }
             var data = new DisplayModel{
                 appName = interstitial.appName,
-                interstitial = GetTexture(Screen.width > Screen.height ? 
+                interstitial = interstitial.image == null ? null :
+                               GetTexture(Screen.width > Screen.height ? 
                                               interstitial.image.landscapeUrl : 
                                               interstitial.image.portraitUrl),
                 launchUrl = interstitial.appLaunchUrl,

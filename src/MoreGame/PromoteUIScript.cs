@@ -165,8 +165,8 @@ namespace MoreGame
         {
             Mask.gameObject.SetActive(true);
             P2.gameObject.SetActive(false);
-            yield return bgPanel.GetComponent<Graphic>().DOFade(1f, 0.4f).WaitForCompletion();
             bgPanel.gameObject.SetActive(true);
+            yield return bgPanel.GetComponent<Graphic>().DOFade(1f, 0.4f).WaitForCompletion();
             P2.anchoredPosition = Vector2.down * 2000;
             P2.gameObject.SetActive(true);
             yield return P2.DOAnchorPos(Vector2.zero, 0.5f).SetEase(Ease.OutCubic).WaitForCompletion();
@@ -185,7 +185,7 @@ namespace MoreGame
         void CreateBanner()
         {
             GameObject bannerItem = Resources.Load<GameObject>("BannerItem");
-            if (getBanners != null)
+            if (_banners != null)
             {
                 float width = P2.rect.width;
                 bannerHeight = width / 2.7f;
@@ -228,7 +228,7 @@ namespace MoreGame
         {
             var cellHeight = 100;
             GameObject tableItem = Resources.Load<GameObject>("TableItem");
-            if (getTables != null)
+            if (_tables != null)
             {
                 float width = P2.rect.width;
                 tableRoot.sizeDelta = new Vector2(width, _tables.Count * cellHeight);

@@ -36,6 +36,10 @@ namespace MoreGame
                                     callback(tex, url);
                                 }
                             }
+                            else if (tex)
+                            {
+                                UnityEngine.Object.Destroy(tex);
+                            }
                         }
                         catch (Exception ex)
                         {

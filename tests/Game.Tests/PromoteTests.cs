@@ -115,6 +115,10 @@ namespace Game.Tests
             Serve(1, 1, "Third");
             StepUntil(() => Requests().Count(l => l.Contains("/cross_promote")) == 3, 15);
             StepUntil(() => manager.GetInterstitialInfo().appName == "Third");
+            // A reply without an image block gives no picture.
+            WriteFile("web/cross_promote_manage/app/an/ad_manage_info", "{\"act\":0,\"data\":{\"appName\":\"Bare\"}}");
+            StepUntil(() => manager.GetInterstitialInfo().appName == "Bare", 15);
+            Assert.Null(manager.GetInterstitialInfo().interstitial);
         }
 
         [Fact]
@@ -170,6 +174,10 @@ namespace Game.Tests
             var button = manager.UIScript.MoreGameButton;
             var defaultIcon = button.DefaultIcon;
             Assert.NotNull(defaultIcon);
+            // Opened before any data: an empty panel.
+            manager.UIScript.OnClickMoreGame(null);
+            StandIn.RunFor(1f);
+            Assert.DoesNotContain(StandIn.Logs, l => l.Contains("Exception"));
             StepUntil(() => manager.GetTexAction() != null);
             Assert.False(manager.Show().UIScript.MoreGameButton.gameObject.activeSelf);
             Serve(1, 1);
@@ -184,6 +192,7 @@ namespace Game.Tests
             StepUntil(() => icon.texture != defaultIcon);
             manager.Hide();
             Assert.False(button.gameObject.activeSelf);
+            Assert.True(button.Show().gameObject.activeSelf);
         }
 
         [Theory]
