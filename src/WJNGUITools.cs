@@ -273,9 +273,9 @@ public class WJNGUITools
 	/// </summary>
 	/// <param name="time">时间.</param>
 	/// <param name="stopAllAction">是否先Kill之前的动画.</param>
-	private static void FadeOutChildren(GameObject go, float time, bool stopAllAction, bool inactive, GameObject inActiveGo){
+	private static bool FadeOutChildren(GameObject go, float time, bool stopAllAction, bool inactive, GameObject inActiveGo){
 		//不激活的直接跳过
-		if (!go.activeSelf) return;
+		if (!go.activeSelf) return inactive;
 		//需要淡化
 		UIWidget widget = go.GetComponent<UIWidget>();
 		if (widget != null) {
@@ -288,9 +288,9 @@ public class WJNGUITools
 			DG.Tweening.Tween tw = DG.Tweening.DOTween.To(()=> widget.color , (everyValue)=>{widget.color=everyValue;}, tempColor, time);
 			tw.SetId(widget);
 			if (inactive) {
-				// Only the first widget's tween deactivates the root. Because inactive is cleared
-				// after the first widget and after the first child, at most one completion
-				// callback ever hides the object.
+				// Only the first widget's tween deactivates the root. Each call returns whether
+				// the callback is still unattached, so inactive is cleared once a widget in the
+				// subtree took it and at most one completion callback ever hides the object.
 				tw.OnComplete(()=>{
 					inActiveGo.SetActive(false);
 				});inactive=false;
@@ -299,9 +299,9 @@ public class WJNGUITools
 		Transform trans = go.transform;
 		for (int i=0;i<trans.childCount;i++)
 		{
-			FadeOutChildren(trans.GetChild(i).gameObject, time, stopAllAction,inactive, inActiveGo);
-			inactive=false;
+			inactive=FadeOutChildren(trans.GetChild(i).gameObject, time, stopAllAction,inactive, inActiveGo);
 		}
+		return inactive;
 	}
 	public static void FadeOutChildren(GameObject go, float time, bool stopAllAction = true, bool inactive = true){
 		FadeOutChildren(go, time, stopAllAction, inactive, go);

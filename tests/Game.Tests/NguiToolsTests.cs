@@ -180,6 +180,14 @@ namespace Game.Tests
             WJNGUITools.TintToChildren(root, Color.red, 0.5f);
             StandIn.RunFor(0.6f);
             Assert.Equal(Color.red, child.color);
+
+            // No widget on the root and an inactive first child: the next child's fade still hides it.
+            var bare = new GameObject("Bare");
+            Child<UIWidget>(bare, "Off").gameObject.SetActive(false);
+            Child<UIWidget>(bare, "On");
+            WJNGUITools.FadeOutChildren(bare, 0.5f);
+            StandIn.RunFor(0.6f);
+            Assert.False(bare.activeSelf);
         }
 
         // A scroll view with a 300x300 panel and 500x500 of content.
