@@ -115,10 +115,11 @@ public class CanvasUtil : MonoBehaviour {
 
     private void OnDestroy()
     {
-        // The render texture is created in code, so its GPU memory has to be released and the
-        // object destroyed here.
+        // The render texture and the brush material are created in code, so the texture's GPU
+        // memory has to be released and both objects destroyed here.
         mRenderTexture.Release();
         Destroy(mRenderTexture);
+        Destroy(mPaintMat);
         mNoneTexture = null;
         mRenderTexture = null;
     }
@@ -207,6 +208,7 @@ public class CanvasUtil : MonoBehaviour {
         Graphics.DrawTexture(new Rect(0, 0, rtt.width, rtt.height), mNoneTexture, mat);
         GL.PopMatrix();
         RenderTexture.active = oldActive;
+        Destroy(mat);
     }
     /// <param name="dest"></param>
     /// <param name="src"></param>
@@ -293,10 +295,10 @@ public class CanvasUtil : MonoBehaviour {
                 // UV v grows upward but the pixel matrix grows downward, so y is flipped. With v =
                 // 0.25 and a height of 256, y is 192.
                 RenderToTexture(mRenderTexture, PaintBrush, new Vector2(uv.x * TextureWith, (1 - uv.y) * TextureHeigth), color, scale);
-                // With 5 tiles per row, u = 0.45 gives column 2. A UV of exactly 1.0 gives column
-                // 5, which runs past the row, and the index can then fall outside the array.
-                int u = (int)(uv.x / mTileLocationSize.x);
-                int v = (int)(uv.y / mTileLocationSize.y);
+                // With 5 tiles per row, u = 0.45 gives column 2. A UV of exactly 1.0 would give
+                // column 5, past the row, so it is kept in the last column (and row).
+                int u = Mathf.Min((int)(uv.x / mTileLocationSize.x), mFillNumU - 1);
+                int v = Mathf.Min((int)(uv.y / mTileLocationSize.y), mFillNumV - 1);
                 int index = v * mFillNumU + u;
                 // Each tile is counted only once, so repeated strokes over the same area do not
                 // raise the fill count.

@@ -192,6 +192,7 @@ public class WJNGUITools
 
 		Resources.UnloadAsset(tex);
 		GameObject.Destroy(waterMark);
+		GameObject.Destroy(waterMark.GetComponent<MeshRenderer>().material);
 
 		return t2d;
 	}
