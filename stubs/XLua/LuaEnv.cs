@@ -97,7 +97,12 @@ namespace XLua
         {
             if (disposed)
                 return;
+            // As xLua: dropped delegates are collected first, and a live one refuses the dispose.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             Tick();
+            if (!translator.AllDelegatesReleased())
+                throw new InvalidOperationException("try to dispose a LuaEnv with C# callback!");
             disposed = true;
             L.Dispose();
             ObjectTranslatorPool.Instance.Remove(translator);

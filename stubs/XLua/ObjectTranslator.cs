@@ -652,6 +652,11 @@ return H
             return d;
         }
 
+        internal bool AllDelegatesReleased()
+        {
+            return delegates.Values.All(w => !w.TryGetTarget(out _));
+        }
+
         internal void PurgeDelegates()
         {
             if (delegates.Count < 256)
