@@ -144,8 +144,8 @@ public class XLuaManager : MonoSingleton<XLuaManager>
     public void Restart()
     {
         StopHotfix();
-        // Dispose releases the updater and nulls luaEnv, so the old runtime is gone before a new
-        // one is created.
+        // Dispose releases the updater and nulls luaEnv, so the old runtime is gone (or its refusal
+        // logged) before a new one is created.
         Dispose();
 
         InitLuaEnv();
@@ -181,15 +181,16 @@ public class XLuaManager : MonoSingleton<XLuaManager>
     /// 安全执行Lua脚本（能检测堆栈）
     /// </summary>
     /// <param name="scriptContent">Lua脚本文件内容</param>
-    public void SafeDoString(string scriptContent)
+    public bool SafeDoString(string scriptContent)
     {
-        // Lua errors are logged and swallowed, so callers cannot tell whether the chunk succeeded.
-        // It does nothing when there is no runtime.
+        // Lua errors are logged and swallowed; returns whether the chunk ran. It does nothing when
+        // there is no runtime.
         if (luaEnv != null)
         {
             try
             {
                 luaEnv.DoString(scriptContent);
+                return true;
             }
             catch (System.Exception ex)
             {
@@ -197,6 +198,7 @@ public class XLuaManager : MonoSingleton<XLuaManager>
                 Debug.LogError(msg);
             }
         }
+        return false;
     }
     /// <summary>
     /// 启动热更
@@ -228,10 +230,8 @@ public class XLuaManager : MonoSingleton<XLuaManager>
         if (luaEnv != null)
         {
             LoadScript(gameMainScriptName);
-            SafeDoString(gameMainScriptName + ".Start()");
-            // Set even if the require or Start call failed, because SafeDoString does not report
-            // failure.
-            HasGameStart = true;
+            // Set only when Start ran; a failed require leaves GameMain nil, so Start fails too.
+            HasGameStart = SafeDoString(gameMainScriptName + ".Start()");
         }
     }
 
@@ -336,8 +336,8 @@ public class XLuaManager : MonoSingleton<XLuaManager>
     /// </summary>
     public override void Dispose()
     {
-        // The updater is released before the runtime it was given. Exceptions from LuaEnv.Dispose
-        // are swallowed.
+        // The updater is released before the runtime it was given. An exception from LuaEnv.Dispose
+        // is logged and luaEnv is cleared all the same.
         if (luaUpdater != null)
         {
             luaUpdater.OnDispose();
@@ -349,8 +349,11 @@ public class XLuaManager : MonoSingleton<XLuaManager>
                 luaEnv.Dispose();
                 luaEnv = null;
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                // Refused while a C# delegate still holds a Lua function, which keeps the old runtime alive.
+                Debug.LogError(string.Format("xLua exception : {0}\n {1}", ex.Message, ex.StackTrace));
+                luaEnv = null;
             }
         }
     }

@@ -125,15 +125,16 @@ public class XLuaManagerMain : MonoSingleton<XLuaManagerMain>
     /// 安全执行Lua脚本（能检测堆栈）
     /// </summary>
     /// <param name="scriptContent">Lua脚本文件内容</param>
-    public void SafeDoString(string scriptContent,bool isLoggingError=false)
+    public bool SafeDoString(string scriptContent,bool isLoggingError=false)
     {
-        // Errors are reported only when isLoggingError is true. Every call in this class uses
-        // false, so failed requires, Start and the scene or quit hooks stay silent.
+        // Errors are logged only when isLoggingError is true; this class asks for it on its own
+        // requires, Start and the scene and quit hooks. Returns whether the chunk ran.
         if (luaEnv != null)
         {
             try
             {
                 luaEnv.DoString(scriptContent);
+                return true;
             }
             catch (System.Exception ex)
             {
@@ -144,6 +145,7 @@ public class XLuaManagerMain : MonoSingleton<XLuaManagerMain>
                 }
             }
         }
+        return false;
     }
     /// <summary>
     /// 启动热更
@@ -173,8 +175,7 @@ public class XLuaManagerMain : MonoSingleton<XLuaManagerMain>
     {
         if (luaEnv != null)
         {
-            LoadScript(gameMainScriptName); SafeDoString(gameMainScriptName + ".Start()");
-            HasGameStart = true;
+            LoadScript(gameMainScriptName); HasGameStart = SafeDoString(gameMainScriptName + ".Start()", true);
         }
     }
 
@@ -191,7 +192,7 @@ public class XLuaManagerMain : MonoSingleton<XLuaManagerMain>
     /// </summary>
     private void LoadScript(string scriptName)
     {
-        SafeDoString(string.Format("require('{0}')", scriptName), false);
+        SafeDoString(string.Format("require('{0}')", scriptName), true);
     }
 
     /// <summary>
@@ -241,7 +242,7 @@ public class XLuaManagerMain : MonoSingleton<XLuaManagerMain>
     {
         if (luaEnv != null && HasGameStart)
         {
-            SafeDoString("GameMain.OnLevelWasLoaded(\"" + scene.name + "\")");
+            SafeDoString("GameMain.OnLevelWasLoaded(\"" + scene.name + "\")", true);
         }
     }
 
@@ -250,7 +251,7 @@ public class XLuaManagerMain : MonoSingleton<XLuaManagerMain>
         if (luaEnv != null && HasGameStart)
         {
             UnityEngine.SceneManagement.SceneManager.sceneLoaded -= OnSceneLoaded;
-            SafeDoString("GameMain.OnApplicationQuit()");
+            SafeDoString("GameMain.OnApplicationQuit()", true);
         }
     }
 
@@ -272,8 +273,11 @@ public class XLuaManagerMain : MonoSingleton<XLuaManagerMain>
                 luaEnv.Dispose();
                 luaEnv = null;
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                // Refused while a C# delegate still holds a Lua function, which keeps the old runtime alive.
+                Debug.LogError(string.Format("xLua exception : {0}\n {1}", ex.Message, ex.StackTrace));
+                luaEnv = null;
             }
         }
     }

@@ -50,11 +50,23 @@ namespace Game.Tests
             Assert.Equal((2L, true), (Lua(manager.GetLuaEnv(), "return loads"), Lua(manager.GetLuaEnv(), "return edited")));
 
             manager.Restart();
+            Assert.DoesNotContain(StandIn.Logs, l => l.Contains("C# callback"));
             LuaEnv env = manager.GetLuaEnv();
             Assert.Null(Lua(env, "return marker"));
             Assert.Equal("common,start", Lua(env, "return table.concat(events, ',')"));
             StandIn.Step();
             Assert.Equal(1L, Lua(env, "return frames"));
+        }
+
+        [Fact]
+        public void AFailedGameMainStartIsLoggedAndNotCountedAsStarted()
+        {
+            WriteFile(Framework + "GameMain.lua.txt", "GameMain = {} function GameMain.Start() error('no start') end");
+            Assert.False(XLuaManagerMain.Instance.HasGameStart);
+            Assert.Contains(StandIn.Logs, l => l.StartsWith("Error") && l.Contains("CommonMain"));
+            Assert.Contains(StandIn.Logs, l => l.StartsWith("Error") && l.Contains("no start"));
+            XLuaManager.Instance.GetLuaEnv();
+            Assert.False(XLuaManager.HasGameStart);
         }
 
         [Fact]
@@ -115,6 +127,18 @@ namespace Game.Tests
             manager.QuitGame();
             Run(manager.RestartGame());
             Assert.NotSame(second, manager.GetLuaEnv());
+        }
+
+        [Fact]
+        public void SubGameRestartLogsADisposeRefusedForAHeldLuaCallback()
+        {
+            XLuaManager manager = XLuaManager.Instance;
+            manager.GetLuaEnv().Global.Set("tween", new GameObject("Tween").AddComponent<TweenerEventDelegate>());
+            manager.SafeDoString("tween:OnTweenerFinished('+', function() return true end)");
+            ResourcesManager.SetGameFolderName("Game002");
+            AssetBundleSubGameManager.Instance.Launch("Game002");
+            Run(manager.RestartGame());
+            Assert.Contains(StandIn.Logs, l => l.StartsWith("Error") && l.Contains("try to dispose a LuaEnv with C# callback!"));
         }
 
         [Fact]
