@@ -28,9 +28,9 @@ public class GameLaunch : MonoBehaviour
         }
         // Init Console End
         #region //ForceUpdata Manager
-        IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.IsNeedHotFix = true;
+        SettingReader.ScriptableObject.IsNeedHotFix = true;
         #endregion
-        if (IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.isLoadFromAssetBundle == true || !UnityEngine.Application.isEditor)
+        if (SettingReader.ScriptableObject.isLoadFromAssetBundle == true || !UnityEngine.Application.isEditor)
         {
             SceneResourcesManager.LoadPattern = new AssetBundleLoadPattern();
             ResourcesManager.LoadPattern = new AssetBundleLoadPattern();

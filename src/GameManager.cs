@@ -92,7 +92,7 @@ public class GameManager : MonoSingleton<GameManager>
     
     private IEnumerator SyncIapData()
     {
-        SystemLanguage lang = IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.Language;
+        SystemLanguage lang = SettingReader.ScriptableObject.Language;
             
         string oldIapFile;
             

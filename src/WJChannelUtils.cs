@@ -11,7 +11,7 @@ public static class WJChannelUtils
     /// </summary>
     public static SystemLanguage GetLanguageByChannel()
     {
-        SystemLanguage lang = IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.Language;
+        SystemLanguage lang = SettingReader.ScriptableObject.Language;
         if (lang == SystemLanguage.Chinese || lang == SystemLanguage.ChineseSimplified || lang == SystemLanguage.ChineseTraditional)
         {
             return SystemLanguage.Chinese;

@@ -22,7 +22,7 @@ public static class WJUtils
     /// </summary>
     public static string GetChannelName()
     {
-        return IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.Channel;
+        return SettingReader.ScriptableObject.Channel;
     }
 
     public static string GetThisAppVerName()

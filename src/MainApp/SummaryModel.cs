@@ -85,7 +85,7 @@ namespace MainApp
             var urlprefix = string.Empty;
             // Release builds always use the production host. Debug builds use it only when
             // isUseProductionServerInDebug is set.
-            if (!developmentBuild || (developmentBuild && IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.isUseProductionServerInDebug))
+            if (!developmentBuild || (developmentBuild && SettingReader.ScriptableObject.isUseProductionServerInDebug))
             {
                 urlprefix = "https://collection.example";
             }
@@ -98,7 +98,7 @@ namespace MainApp
 
 			platform = "android";
 
-			var language = IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.Language.ToString().ToLower();
+			var language = SettingReader.ScriptableObject.Language.ToString().ToLower();
 			// Any lowercased language name containing "chinese" maps to "chinese", and every other
 			// language maps to "english".
 			if (language.Contains("chinese"))
@@ -113,7 +113,7 @@ namespace MainApp
 			var channel = WJUtils.GetChannelName();
 			var version = WJUtils.GetThisAppVerName();
 
-			var staging = IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.IsStaging ? "1" : "0";
+			var staging = SettingReader.ScriptableObject.IsStaging ? "1" : "0";
 
 			var url = "";
 			// For example, staging off gives
@@ -124,7 +124,7 @@ namespace MainApp
 
             // 非一个APP的情况下，运行网络获取
             if (!string.IsNullOrEmpty(url) && 
-                !IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.isSingleGameApp)
+                !SettingReader.ScriptableObject.isSingleGameApp)
             {
 				Debug.Log("REQUEST: " + url);
                 UnityWebRequest www = new UnityWebRequest(url);
@@ -181,7 +181,7 @@ namespace MainApp
 
 			// The cached copy is used only when IsNeedHotFix is set. Otherwise the bundled file
 			// wins even if a cache exists.
-			if (!string.IsNullOrEmpty(resultJson) && IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.IsNeedHotFix)
+			if (!string.IsNullOrEmpty(resultJson) && SettingReader.ScriptableObject.IsNeedHotFix)
 			{
 				var summaryobj = SimpleJson.SimpleJson.DeserializeObject<SummaryModel>(resultJson);
 				GameManager.Instance.SummaryInfo = summaryobj;

@@ -134,13 +134,13 @@ namespace AssetBundleBrowser.AssetBundlePacker
                     // to 1, which counts as finished.
                     do_initial_copy = true;
                 }
-                else if (IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.isSingleGameApp && WJUtils.GetThisAppVerName() != PlayerPrefs.GetString("Copied_Version"))
+                else if (SettingReader.ScriptableObject.isSingleGameApp && WJUtils.GetThisAppVerName() != PlayerPrefs.GetString("Copied_Version"))
                 {
                     Debug.Log("do_initial_copy ===> Sub true");
                     // In a single-game app, any change of the app version name since the last full
                     // copy forces a recopy and enables hot fix.
                     do_initial_copy = true;
-                    IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.IsNeedHotFix = true;
+                    SettingReader.ScriptableObject.IsNeedHotFix = true;
                 }
 
                 if (File.Exists(cache_full_name))
@@ -161,7 +161,7 @@ namespace AssetBundleBrowser.AssetBundlePacker
                 Debug.LogError("AssetBundleSubGameManager Launch Fail!");
 
             }
-            if (do_initial_copy || !IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.IsNeedHotFix)
+            if (do_initial_copy || !SettingReader.ScriptableObject.IsNeedHotFix)
             {
                 yield return UnbundleStoreFile();
             }
@@ -211,7 +211,7 @@ namespace AssetBundleBrowser.AssetBundlePacker
             }
             // Without hot fix, only the main config files are copied. Copied_Version is then left
             // unchanged.
-            if (!IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.IsNeedHotFix)
+            if (!SettingReader.ScriptableObject.IsNeedHotFix)
             {
                 PlayerPrefs.SetInt("CopyAllInitialFiles_IsFinish", 1);
                 yield break;
