@@ -18,10 +18,6 @@ namespace AssetBundleBrowser.AssetBundlePacker
         //========================================================================
         //		System
         //========================================================================
-        public AssetBundleSubGameManager()
-        {
-        }
-
         public bool Relaunch(string gamePackName)
         {
             if (IsReady == false)
@@ -50,17 +46,17 @@ namespace AssetBundleBrowser.AssetBundlePacker
 
             // The bundle dictionaries are created only when absent, so a relaunch keeps the
             // existing ones.
-            if (AssetBundleBaseGameManager<AssetBundleSubGameManager>.assetbundle_permanent_ == null)
+            if (assetbundle_permanent_ == null)
             {
-                AssetBundleBaseGameManager<AssetBundleSubGameManager>.assetbundle_permanent_ = new Dictionary<string, AssetBundle>();
+                assetbundle_permanent_ = new Dictionary<string, AssetBundle>();
             }
-            if (AssetBundleBaseGameManager<AssetBundleSubGameManager>.assetbundle_cache_ == null)
+            if (assetbundle_cache_ == null)
             {
-                AssetBundleBaseGameManager<AssetBundleSubGameManager>.assetbundle_cache_ = new Dictionary<string, AssetBundle>();
+                assetbundle_cache_ = new Dictionary<string, AssetBundle>();
             }
-            if (AssetBundleBaseGameManager<AssetBundleSubGameManager>.assetbundle_temporary_ == null)
+            if (assetbundle_temporary_ == null)
             {
-                AssetBundleBaseGameManager<AssetBundleSubGameManager>.assetbundle_temporary_ = new Dictionary<string, AssetBundle>();
+                assetbundle_temporary_ = new Dictionary<string, AssetBundle>();
             }
             IsReady = false;
             ErrorCode = emErrorCode.None;
@@ -94,16 +90,16 @@ namespace AssetBundleBrowser.AssetBundlePacker
             }
 
             bool do_initial_copy = false;
-            string resources_manifest_file = Common.GetFileFullName("ResourcesManifest.cfg", GamePackName.ToLower());
+            string resources_manifest_file = Common.GetFileFullName(Common.RESOURCES_MANIFEST_FILE_NAME, GamePackName.ToLower());
             if (File.Exists(resources_manifest_file) == false)
             {
                 do_initial_copy = true;
             }
             else
             {
-                string full_name = Common.GetFileFullName("ResourcesManifest.cfg", GamePackName.ToLower());
-                string initial_full_name = Common.GetInitialFileFullName("ResourcesManifest.cfg", GamePackName.ToLower());
-                string cache_full_name = Common.GetCacheFileFullName("ResourcesManifest.cfg", GamePackName.ToLower());
+                string full_name = Common.GetFileFullName(Common.RESOURCES_MANIFEST_FILE_NAME, GamePackName.ToLower());
+                string initial_full_name = Common.GetInitialFileFullName(Common.RESOURCES_MANIFEST_FILE_NAME, GamePackName.ToLower());
+                string cache_full_name = Common.GetCacheFileFullName(Common.RESOURCES_MANIFEST_FILE_NAME, GamePackName.ToLower());
 
                 // The bundled manifest is copied to the cache path and read from there. The copy
                 // is deleted after the version comparison.
