@@ -478,10 +478,10 @@ public class DynamicAsset : MonoBehaviour
         }
         else
         {
-            SetTextureScript setTextureMat = GetComponent<SetTextureScript>();
-            if (setTextureMat)
+            SetTextureScript setTextureScript = GetComponent<SetTextureScript>();
+            if (setTextureScript)
             {
-                Material material = setTextureMat.GetMaterial(materialIndex);
+                Material material = setTextureScript.GetMaterial(materialIndex);
                 target = material;
                 if (target != null)
                 {
@@ -503,8 +503,7 @@ public class DynamicAsset : MonoBehaviour
             Debug.Log("ERROR: Not sprite info set for this with name:" + _spriteName, this.gameObject);
             return null;
         }
-        Sprite result = spriteInfo.CreateSprite(mTexture, forceReload);
-        return result;
+        return spriteInfo.CreateSprite(mTexture, forceReload);
     }
 
     /// <summary>

@@ -71,16 +71,16 @@ public class DynamicAssetData : ScriptableObject
             SpriteInfo spriteInfo = sprites[j];
             if (spriteInfo != null && !string.IsNullOrEmpty(spriteInfo.name))
             {
-                string text2 = spriteInfo.name.ToLower();
-                int num = 0;
+                string lowerName = spriteInfo.name.ToLower();
+                int matchCount = 0;
                 for (int k = 0; k < split.Length; k++)
                 {
-                    if (text2.Contains(split[k]))
+                    if (lowerName.Contains(split[k]))
                     {
-                        num++;
+                        matchCount++;
                     }
                 }
-                if (num == split.Length)
+                if (matchCount == split.Length)
                 {
                     list.Add(spriteInfo);
                 }

@@ -38,7 +38,7 @@ public class DynamicAssetManager : MonoSingleton<DynamicAssetManager>
     {
         System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
         string format = "Total Textures: {0}  <color=red>Memories: {1:F1}MB/{2:F1}MB</color>\n";
-        string find = "References: {0} <-- <color=green>{4:F1}MB {1}</color> writable: {2}   GO: <color=green>{3}</color>\n";
+        string referenceFormat = "References: {0} <-- <color=green>{4:F1}MB {1}</color> writable: {2}   GO: <color=green>{3}</color>\n";
         int textureCount = 0;
         float allTextureSize = 0;
         string referenceInfo = string.Empty;
@@ -46,12 +46,12 @@ public class DynamicAssetManager : MonoSingleton<DynamicAssetManager>
         {
             if (cached.Value.texture)
             {
-                var count = cached.Value;
+                var textureInfo = cached.Value;
                 // Bytes to MiB: 4194304 bytes / 1048576 = 4.0.
-                var size = UnityEngine.Profiling.Profiler.GetRuntimeMemorySizeLong(count.texture) * 1f / 1048576f;
+                var size = UnityEngine.Profiling.Profiler.GetRuntimeMemorySizeLong(textureInfo.texture) * 1f / 1048576f;
                 allTextureSize += size;
                 textureCount++;
-                referenceInfo += string.Format(find, count.count, count.path.PadRight(60), count.writeable.ToString().PadRight(10), count.gameObjectName, size);
+                referenceInfo += string.Format(referenceFormat, textureInfo.count, textureInfo.path.PadRight(60), textureInfo.writeable.ToString().PadRight(10), textureInfo.gameObjectName, size);
             }
         }
         float allSize = UnityEngine.Profiling.Profiler.GetTotalAllocatedMemoryLong() * 1f / 1048576f;
@@ -128,10 +128,10 @@ public class DynamicAssetManager : MonoSingleton<DynamicAssetManager>
             TextureInfo textureInfo = null;
             // The key includes writability, so a readable copy and a non-readable copy of the same
             // path are cached separately; "ui/a.bytes" with true gives "ui/a.bytes_True".
-            string removeKey = path + "_" + textureWritable;
-            if (mCached.ContainsKey(removeKey))
+            string cacheKey = path + "_" + textureWritable;
+            if (mCached.ContainsKey(cacheKey))
             {
-                textureInfo = mCached[removeKey];
+                textureInfo = mCached[cacheKey];
                 // A hit adds a reference here, but only when the texture still exists and is
                 // returned as it is; a reload below adds its own.
                 if (textureInfo.texture != null && textureInfo.texture.width > 2)
@@ -166,7 +166,7 @@ public class DynamicAssetManager : MonoSingleton<DynamicAssetManager>
             textureInfo.texture.LoadImage(bytes, !textureInfo.writeable);
             textureInfo.count++;
 
-            mCached[removeKey] = textureInfo;
+            mCached[cacheKey] = textureInfo;
             return textureInfo.texture;
         }
         catch (Exception)
