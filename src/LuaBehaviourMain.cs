@@ -48,7 +48,7 @@ public class LuaBehaviourMain : MonoBehaviour
 
     void StartScript()
 	{
-        luaEnv = MonoSingleton<XLuaManagerMain>.Instance.GetLuaEnv();
+        luaEnv = XLuaManagerMain.Instance.GetLuaEnv();
 		scriptEnv = luaEnv.NewTable();
 
 		// 为每个脚本设置一个独立的环境，可一定程度上防止脚本间全局变量、函数冲突

@@ -29,7 +29,7 @@ public class MoreGameButtonScript:MonoBehaviour{
 
     bool isChinese{
         get{
-            return MonoSingleton<PromoteManager>.Instance.isChinese;
+            return PromoteManager.Instance.isChinese;
         }
     }
 
@@ -43,9 +43,9 @@ public class MoreGameButtonScript:MonoBehaviour{
         var icon = go.transform.GetChild(0).GetComponent<IconScript>();
         button.onClick.RemoveAllListeners();
         button.onClick.AddListener(()=>{
-            if(MonoSingleton<PromoteManager>.Instance.UIScript.IsDataValid()){
+            if(PromoteManager.Instance.UIScript.IsDataValid()){
                 mAudioSource.PlayOneShot(popupSound);
-                MonoSingleton<PromoteManager>.Instance.UIScript.OnClickMoreGame(onClickClose);
+                PromoteManager.Instance.UIScript.OnClickMoreGame(onClickClose);
             }else{
                 mAudioSource.PlayOneShot(clickSound);
                 Application.OpenURL(DefaultURL);
@@ -59,7 +59,7 @@ public class MoreGameButtonScript:MonoBehaviour{
     }
 
     public MoreGameButtonScript Show(Action onClickClose = null){
-        var action = new Func<DisplayModel> (MonoSingleton<PromoteManager>.Instance.GetTexAction);
+        var action = new Func<DisplayModel> (PromoteManager.Instance.GetTexAction);
         SetupUI(zh, action, onClickClose);
         SetupUI(en, action, onClickClose);
         // Only the button matching the current language is active.

@@ -30,12 +30,12 @@ namespace MoreGame
             // reporting several clicks and opening several links.
             b.onClick.RemoveAllListeners();
             b.onClick.AddListener(delegate {
-                MonoSingleton<PromoteManager>.Instance.ReportAd(dm.packageName,"click",dm.textureId,"moregame","moregame_promotion","banner_"+index);
+                PromoteManager.Instance.ReportAd(dm.packageName,"click",dm.textureId,"moregame","moregame_promotion","banner_"+index);
                 WJUtils.OpenURL(dm.link);
             });
             mRawImage.texture = dm.banner;
             // Every Setup call reports another show, even for the same item.
-            MonoSingleton<PromoteManager>.Instance.ReportAd(dm.packageName,"show",dm.textureId,"moregame","moregame_promotion","banner_"+index);
+            PromoteManager.Instance.ReportAd(dm.packageName,"show",dm.textureId,"moregame","moregame_promotion","banner_"+index);
 
         }
 

@@ -50,7 +50,7 @@ namespace MoreGame
         {
             get
             {
-                return MonoSingleton<PromoteManager>.Instance.GetBanners;
+                return PromoteManager.Instance.GetBanners;
             }
         }
 
@@ -58,7 +58,7 @@ namespace MoreGame
         {
             get
             {
-                return MonoSingleton<PromoteManager>.Instance.GetTables;
+                return PromoteManager.Instance.GetTables;
             }
         }
 
@@ -179,7 +179,7 @@ namespace MoreGame
 
         public void OpenInterstitial()
         {
-            InterstitialUIScript.Create(MonoSingleton<PromoteManager>.Instance.GetInterstitialInfo, null, Mask, SafeArea, isChinese);
+            InterstitialUIScript.Create(PromoteManager.Instance.GetInterstitialInfo, null, Mask, SafeArea, isChinese);
         }
 
         void CreateBanner()

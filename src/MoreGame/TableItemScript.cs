@@ -14,7 +14,7 @@ namespace MoreGame
             installButton.onClick.RemoveAllListeners();
             installButton.onClick.AddListener(() =>
             {
-                MonoSingleton<PromoteManager>.Instance.ReportAd(dm.packageName, 
+                PromoteManager.Instance.ReportAd(dm.packageName, 
                     "click", dm.textureId, "moregame", "moregame_promotion", 
                     "table_"+index);
                 WJUtils.OpenURL(dm.link);
@@ -23,7 +23,7 @@ namespace MoreGame
             appName.text = dm.appName;
             desc.text = dm.desc;
             buttonText.text = dm.buttonText;
-            MonoSingleton<PromoteManager>.Instance.ReportAd(dm.packageName, 
+            PromoteManager.Instance.ReportAd(dm.packageName, 
                 "show", dm.textureId, "moregame", "moregame_promotion", 
                 "table_"+index);
         }
