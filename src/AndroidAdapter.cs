@@ -12,9 +12,9 @@ public class AndroidAdapter : MonoBehaviour {
         if (screenRatio > designRatio)
         {
             // 左右黑边
-			int scale = (int)(designRatio*  Screen.height);
-			float normalizedRatio = (float)scale / (float)Screen.width;
-			float normalizedRatio2 = (1-normalizedRatio)/2;
+			int viewWidth = (int)(designRatio*  Screen.height);
+			float normalizedWidth = (float)viewWidth / (float)Screen.width;
+			float normalizedX = (1-normalizedWidth)/2;
 			Camera[] cams = Camera.allCameras;
 			foreach (var cam in cams) {
 				// The background camera fills the bars with black, while the screenshot and
@@ -26,8 +26,8 @@ public class AndroidAdapter : MonoBehaviour {
 					continue;
 				}else{
 					Rect temp = cam.rect;
-					temp.width = normalizedRatio;
-					temp.x = normalizedRatio2;
+					temp.width = normalizedWidth;
+					temp.x = normalizedX;
 					cam.rect = temp;
 					cam.clearFlags = CameraClearFlags.SolidColor;
 					cam.backgroundColor = Color.black;

@@ -38,9 +38,9 @@ public class MoreGameButtonScript:MonoBehaviour{
     /// With valid data it opens the panel, otherwise it opens DefaultURL. The icon is the first
     /// child's IconScript.
     /// </summary>
-    void SetupUI(RawImage go, Func<DisplayModel> getTexAction, Action onClickClose = null){
-        var button = go.GetComponent<Button>();
-        var icon = go.transform.GetChild(0).GetComponent<IconScript>();
+    void SetupUI(RawImage image, Func<DisplayModel> getTexAction, Action onClickClose = null){
+        var button = image.GetComponent<Button>();
+        var icon = image.transform.GetChild(0).GetComponent<IconScript>();
         button.onClick.RemoveAllListeners();
         button.onClick.AddListener(()=>{
             if(PromoteManager.Instance.UIScript.IsDataValid()){

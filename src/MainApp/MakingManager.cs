@@ -268,11 +268,11 @@ namespace MainApp
             var dic = adpickInfoList.GroupBy(t => t.subtype).ToDictionary(t => t.Key);
             if (dic.ContainsKey(subType))
             {
-                var efdic = dic[subType].ToList();
+                var subTypePics = dic[subType].ToList();
                 var list = new List<Texture2D>();
-                for (var i = 0; i < efdic.Count; i++)
+                for (var i = 0; i < subTypePics.Count; i++)
                 {
-                    var t = efdic[i];
+                    var t = subTypePics[i];
                     var filename = GamePath.GetAdPicFolder(gameName) + t.filename;
                     if (File.Exists(filename))
                     {

@@ -127,7 +127,7 @@ namespace MoreGame{
             if(interstitial == null){
                 return null;
             }
-            var data = new DisplayModel{
+            return new DisplayModel{
                 appName = interstitial.appName,
                 interstitial = interstitial.image == null ? null :
                                GetTexture(Screen.width > Screen.height ? 
@@ -137,7 +137,6 @@ namespace MoreGame{
                 packageName = interstitial.appId,
                 link = interstitial.appLink
             };
-            return data;            
         }
 
         /// <summary>
@@ -169,7 +168,7 @@ namespace MoreGame{
         public DisplayModel GetTexAction(){
             if(mMoreGameData != null){
                 var apps = mMoreGameData.appTableData;
-                var table = C.GetRandom<TableItem>(apps);
+                var table = MoreGameUtils.GetRandom<TableItem>(apps);
                 if(table == null){
                     return new DisplayModel();
                 }
@@ -255,7 +254,7 @@ namespace MoreGame{
 
             if(mCachedTextures.ContainsKey(url)){
                 var path = mCachedTextures[url];
-                if(C.IsCacheValid(path)){
+                if(MoreGameUtils.IsCacheValid(path)){
                     try{
                         // The 2x2 size is only a starting size, because LoadImage resizes the
                         // texture to the decoded image. Each call builds a new texture from disk.
@@ -321,14 +320,14 @@ namespace MoreGame{
         public int sessionId{
             get{
                 if(_sessionId < 1){
-                    const string sessionId = "session_id";
-                    _sessionId = PlayerPrefs.GetInt(sessionId,-1);
+                    const string sessionIdKey = "session_id";
+                    _sessionId = PlayerPrefs.GetInt(sessionIdKey,-1);
                     if(_sessionId != -1){
                         _sessionId += 1;
                     }else{
                         _sessionId = 1;
                     }
-                    PlayerPrefs.SetInt(sessionId,_sessionId);
+                    PlayerPrefs.SetInt(sessionIdKey,_sessionId);
                 }
                 return _sessionId;
             }
@@ -458,7 +457,7 @@ namespace MoreGame{
         /// cached file is not fetched again.
         /// </summary>
         IEnumerator RequestImage(string url,Action<Texture2D,string> callback){
-            if(!mCachedTextures.ContainsKey(url) || !C.IsCacheValid(mCachedTextures[url])){
+            if(!mCachedTextures.ContainsKey(url) || !MoreGameUtils.IsCacheValid(mCachedTextures[url])){
                 yield return Requests.RequestImage(url,callback);
             }
             yield return null;

@@ -22,7 +22,7 @@ namespace MoreGame
         private bool isChinese;
         private MoreGameButtonScript mMoreGameButtonPrefab;
         private Action mOnClickClose;
-        private float t = 0;
+        private float bannerTimer = 0;
         private List<DisplayModel> _banners, _tables;
 
         public MoreGameButtonScript MoreGameButton
@@ -212,16 +212,16 @@ namespace MoreGame
         private void Update()
         {
             Refresh();
-            if (t > 3)
+            if (bannerTimer > 3)
             {
-                t = 0;
+                bannerTimer = 0;
                 if (mPageView)
                 {
                     var toPage = (mPageView.currentPage + 1) % (mPageView.totalPage + 1);
                     mPageView.GotoPage(toPage, true);
                 }
             }
-            t += Time.deltaTime;
+            bannerTimer += Time.deltaTime;
         }
 
         void CreateTable()

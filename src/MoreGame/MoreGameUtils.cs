@@ -5,7 +5,7 @@ namespace MoreGame{
     /// <summary>
     /// 更多游戏的通用工具
     /// </summary>
-    public static class C{
+    public static class MoreGameUtils{
 
         static readonly System.Random random = new System.Random();
 
