@@ -121,13 +121,13 @@ public class FollowMoving01 : MonoBehaviour
 		transform.localPosition = transformStart;
     }
 
-    public float GetOnePosition(float start, float m_followStart, float m_followCur, float scale, bool max, Vector2 maxPostion)
+    public float GetOnePosition(float start, float followStart, float followCur, float scale, bool max, Vector2 maxPostion)
     {
         if(scale == 0)
         {
             return start;
         }
-        float distance = m_followCur - m_followStart;
+        float distance = followCur - followStart;
         distance *= scale;
         float result = start + distance;
 

@@ -65,7 +65,7 @@ public class TweenJump01 : TweenEffectBase
             .OnComplete(() => 
             {
                 SuperOnAllPlayFinish();
-            }).SetId<Sequence>(gameObject);
+            }).SetId(gameObject);
         }
         else
         {
@@ -73,7 +73,7 @@ public class TweenJump01 : TweenEffectBase
             .OnComplete(() =>
             {
                 SuperOnAllPlayFinish();
-            }).SetId<Sequence>(gameObject);
+            }).SetId(gameObject);
         }
         
     }

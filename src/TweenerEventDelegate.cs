@@ -13,11 +13,11 @@ public class TweenerEventDelegate : MonoBehaviour
     /// </summary>
     public event EventTweenerNormal OnTweenerFinished;
 
-    public void OnPlayedFinished(GameObject var)
+    public void OnPlayedFinished(GameObject sender)
     {
         if (OnTweenerFinished != null)
         {
-            OnTweenerFinished(var);
+            OnTweenerFinished(sender);
         }
     }
 }

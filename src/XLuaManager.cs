@@ -271,18 +271,18 @@ public class XLuaManager : MonoSingleton<XLuaManager>
         // "XLua/HotfixMain.lua.txt". Because filepath is passed by ref, xLua receives this
         // rewritten name.
         filepath = filepath.Replace(".", "/") + ".lua.txt";
-        string filePathForLog = filepath;
-        TextAsset luaTextAsset = ResourcesManager.Load<UnityEngine.Object>(filePathForLog, false) as TextAsset;
+        string loadPath = filepath;
+        TextAsset luaTextAsset = ResourcesManager.Load<UnityEngine.Object>(loadPath, false) as TextAsset;
 
         if (luaTextAsset == null) 
         {
-            filePathForLog = frameworkPathFolder + filepath;
-            luaTextAsset = ResourcesManager.Load<UnityEngine.Object>(filePathForLog, true) as TextAsset;
+            loadPath = frameworkPathFolder + filepath;
+            luaTextAsset = ResourcesManager.Load<UnityEngine.Object>(loadPath, true) as TextAsset;
         }
         if (luaTextAsset == null)
         {
-            filePathForLog = gamePathFolder + filepath;
-            luaTextAsset = ResourcesManager.Load<UnityEngine.Object>(filePathForLog, false) as TextAsset;
+            loadPath = gamePathFolder + filepath;
+            luaTextAsset = ResourcesManager.Load<UnityEngine.Object>(loadPath, false) as TextAsset;
         }
         if (luaTextAsset != null)
         {

@@ -141,7 +141,7 @@ public class XLuaManagerMain : MonoSingleton<XLuaManagerMain>
                 string msg = string.Format("xLua exception : {0}\n {1}", ex.Message, ex.StackTrace);
                 if (isLoggingError)
                 {
-                    Debug.LogError(msg, null);
+                    Debug.LogError(msg);
                 }
             }
         }
