@@ -28,7 +28,7 @@ public class CanvasUtil : MonoBehaviour {
     protected int mCurFillCount;
     protected Material mCanvasMaterial;
     protected Vector2 mTileLocationSize = new Vector2(0, 0);       // 记录已经填充的小方块正规化之后的坐标
-    protected string mSaveTextureShader = "Custom/CanvasCleanEffectSave";
+    protected string mSaveTextureShader = mCanvasCleanEffectSaveShader;
     private Color mSaveTextureCoverDestColor = new Color(0, 0, 0, 0);
     public const string mCanvasCleanEffectSaveShader = "Custom/CanvasCleanEffectSave";
     public const string mCanvasDrawColorShader = "Custom/CanvasDrawColorEffect";
@@ -388,10 +388,10 @@ public class CanvasUtil : MonoBehaviour {
     {
         if (mCanvasMaterial != null)
         {
-            Texture mMaskTexture = ResourcesManager.LoadByRelativePath(typeof( Texture) ,path) as Texture;
-            if (mMaskTexture)
+            Texture texture = ResourcesManager.LoadByRelativePath(typeof( Texture) ,path) as Texture;
+            if (texture)
             {
-                mCanvasMaterial.SetTexture("_TargetTex", mMaskTexture);
+                mCanvasMaterial.SetTexture("_TargetTex", texture);
             }
         }
     }
@@ -403,10 +403,10 @@ public class CanvasUtil : MonoBehaviour {
     {
         if (mCanvasMaterial != null)
         {
-            Texture mMaskTexture = ResourcesManager.LoadByRelativePath(typeof(Texture),path) as Texture;
-            if (mMaskTexture)
+            Texture texture = ResourcesManager.LoadByRelativePath(typeof(Texture),path) as Texture;
+            if (texture)
             {
-                mCanvasMaterial.SetTexture("_MainTex", mMaskTexture);
+                mCanvasMaterial.SetTexture("_MainTex", texture);
             }
         }
     }
@@ -440,11 +440,10 @@ public class CanvasUtil : MonoBehaviour {
         Graphics.DrawTexture(new Rect(0, 0, texture.width, texture.height), mNoneTexture, coverDestMat);
         Graphics.DrawTexture(new Rect(0, 0, texture.width, texture.height), texture, mat);
         GL.PopMatrix();
-        Texture2D savedTex = savedTexture;
         // ReadPixels copies from the active render target, so this has to happen before the
         // previous target is restored.
-        savedTex.ReadPixels(new Rect(0, 0, renderTexture.width, renderTexture.height), 0, 0);
-        savedTex.Apply();
+        savedTexture.ReadPixels(new Rect(0, 0, renderTexture.width, renderTexture.height), 0, 0);
+        savedTexture.Apply();
         RenderTexture.active = oldActive;
 
         renderTexture.Release();
@@ -513,9 +512,8 @@ public class CanvasUtil : MonoBehaviour {
 
 
         GL.PopMatrix();
-        Texture2D savedTex = savedTexture;
-        savedTex.ReadPixels(new Rect(0, 0, renderTexture.width, renderTexture.height), 0, 0);
-        savedTex.Apply();
+        savedTexture.ReadPixels(new Rect(0, 0, renderTexture.width, renderTexture.height), 0, 0);
+        savedTexture.Apply();
         RenderTexture.active = oldActive;
 
         renderTexture.Release();

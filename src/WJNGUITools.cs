@@ -23,8 +23,7 @@ public class WJNGUITools
 	/// 获得当前激活的UIRoot的GameObject
 	/// </summary>
 	public static GameObject GetActiveUIRootGameObject() {
-		GameObject go = GameObject.Find("UI Root");
-		return go;
+		return GameObject.Find("UI Root");
 	}
 	/// <summary>
 	/// 将像素尺寸转换为NGUI尺寸
@@ -223,7 +222,7 @@ public class WJNGUITools
 		BoxCollider collider = obj.AddComponent<BoxCollider>();
 		// The collider uses the atlas sprite's native pixel size, which matches the widget after
 		// MakePixelPerfect.
-		collider.size = new Vector3((float)fSprite.width,(float)fSprite.height,0);
+		collider.size = new Vector3(fSprite.width,fSprite.height,0);
 		obj.SetActive(true);
 
 		if (onClickTarget != null) {
