@@ -16,11 +16,11 @@ namespace XLua.CSObjectWrap
         public static void __Register(IntPtr L)
         {
             ObjectTranslator objectTranslator = ObjectTranslatorPool.Instance.Find(L);
-            Type type1 = typeof(FollowTouch);
+            Type type = typeof(FollowTouch);
             // The counts 3, 11 and 11 must equal the methods, getters and setters registered
             // below. Adding or removing an exposed member means changing both the count here and
             // its RegisterFunc line.
-            Utils.BeginObjectRegister(type1, L, objectTranslator, 0, 3, 11, 11, -1);
+            Utils.BeginObjectRegister(type, L, objectTranslator, 0, 3, 11, 11, -1);
             // Index -3 is the method table, -2 the getter table and -1 the setter table that
             // BeginObjectRegister leaves on the stack. That is why each field name appears once as
             // a getter and once as a setter.
@@ -49,11 +49,11 @@ namespace XLua.CSObjectWrap
             Utils.RegisterFunc(L, -1, "m_tweenMove", _s_set_m_tweenMove);
             Utils.RegisterFunc(L, -1, "m_tweenMoveTime", _s_set_m_tweenMoveTime);
             Utils.RegisterFunc(L, -1, "m_tweenMoveEase", _s_set_m_tweenMoveEase);
-            Utils.EndObjectRegister(type1, L, objectTranslator, null, null, null, null, null);
+            Utils.EndObjectRegister(type, L, objectTranslator, null, null, null, null, null);
             // Only the constructor is registered at class level, so no static member of
             // FollowTouch is reachable from Lua.
-            Utils.BeginClassRegister(type1, L, __CreateInstance, 1, 0, 0);
-            Utils.EndClassRegister(type1, L, objectTranslator);
+            Utils.BeginClassRegister(type, L, __CreateInstance, 1, 0, 0);
+            Utils.EndClassRegister(type, L, objectTranslator);
         }
 
         [MonoPInvokeCallback(typeof(XLua.LuaDLL.lua_CSFunction))]

@@ -18,12 +18,12 @@ namespace XLua.CSObjectWrap
         /// <param name="L">lua环境指针</param>
         public static void __Register(System.IntPtr L)
         {
-			System.Type mo = typeof(MoreGameButtonScript);
+			System.Type type = typeof(MoreGameButtonScript);
             ObjectTranslator tr = ObjectTranslatorPool.Instance.Find(L);
             // The counts are 0 meta functions, 2 methods, 7 getters and 7 setters. They must match
             // the RegisterFunc calls below, so any added or removed member needs this line updated
             // too.
-            Utils.BeginObjectRegister(mo, L, tr, 0, 2, 7, 7, -1);
+            Utils.BeginObjectRegister(type, L, tr, 0, 2, 7, 7, -1);
             Utils.RegisterFunc(L, Utils.METHOD_IDX, "Show", _m_Show);
             Utils.RegisterFunc(L, Utils.METHOD_IDX, "Hide", _m_Hide);
             Utils.RegisterFunc(L, Utils.GETTER_IDX, "zh", _g_get_zh);
@@ -40,11 +40,11 @@ namespace XLua.CSObjectWrap
             Utils.RegisterFunc(L, Utils.SETTER_IDX, "DefaultURL", _s_set_DefaultURL);
             Utils.RegisterFunc(L, Utils.SETTER_IDX, "clickSound", _s_set_clickSound);
             Utils.RegisterFunc(L, Utils.SETTER_IDX, "popupSound", _s_set_popupSound);
-            Utils.EndObjectRegister(mo, L, tr, null, null, null,null, null);
+            Utils.EndObjectRegister(type, L, tr, null, null, null,null, null);
             // Only a constructor is registered on the class side. There are no static fields or
             // functions.
-            Utils.BeginClassRegister(mo, L, __CreateInstance, 1, 0, 0);
-            Utils.EndClassRegister(mo, L, tr);
+            Utils.BeginClassRegister(type, L, __CreateInstance, 1, 0, 0);
+            Utils.EndClassRegister(type, L, tr);
         }
 
 		/// <summary>
@@ -98,10 +98,10 @@ namespace XLua.CSObjectWrap
                 // arguments" error.
                 if(gen_param_count == 2&& tr.Assignable<System.Action>(L, 2))
                 {
-                    System.Action _t = tr.GetDelegate<System.Action>(L, 2);
+                    System.Action _onClickClose = tr.GetDelegate<System.Action>(L, 2);
                     
                         // Show's result goes back to Lua as the single return value.
-                        var gen_ret = gen_to_be_invoked.Show( _t );
+                        var gen_ret = gen_to_be_invoked.Show( _onClickClose );
                     tr.Push(L, gen_ret);
                     
                     

@@ -196,10 +196,10 @@ namespace XLua.CSObjectWrap
                 {
                     if(LuaAPI.lua_gettop(L) == 3 && LuaAPI.lua_type(L, 2) == LuaTypes.LUA_TBOOLEAN && LuaAPI.lua_type(L, 3) == LuaTypes.LUA_TNUMBER) 
                     {
-                        bool _enalbe = LuaAPI.lua_toboolean(L, 2);
+                        bool _enable = LuaAPI.lua_toboolean(L, 2);
                         float _speed = (float)LuaAPI.lua_tonumber(L, 3);
                         
-                        gen_to_be_invoked.EnableRotation( _enalbe, _speed );
+                        gen_to_be_invoked.EnableRotation( _enable, _speed );
                         
                         
                         
@@ -212,9 +212,9 @@ namespace XLua.CSObjectWrap
                 {
                     if(LuaAPI.lua_gettop(L) == 2 && LuaAPI.lua_type(L, 2) == LuaTypes.LUA_TBOOLEAN) 
                     {
-                        bool _enalbe = LuaAPI.lua_toboolean(L, 2);
+                        bool _enable = LuaAPI.lua_toboolean(L, 2);
                         
-                        gen_to_be_invoked.EnableRotation( _enalbe );
+                        gen_to_be_invoked.EnableRotation( _enable );
                         
                         
                         
