@@ -92,7 +92,6 @@ namespace Game.Tests
 
     public class BundleTests : BundleTest
     {
-        // J10
         [Theory, InlineData(true), InlineData(false)]
         public void MainAppLaunchesReadyOrFailed(bool installed)
         {
@@ -103,7 +102,7 @@ namespace Game.Tests
             Assert.Equal(installed, File.Exists(PathOf("persistent/mainapp/ResourcesManifest.cfg")));
         }
 
-        // J11: first launch copies the installed configs (native bundles only under hot fix) and the store files.
+        // First launch copies the installed configs (native bundles only under hot fix) and the store files.
         [Theory, InlineData(true), InlineData(false)]
         public void FirstLaunchCopiesInstalledFiles(bool hotFix)
         {
@@ -121,7 +120,7 @@ namespace Game.Tests
             Assert.Contains("en.unlock", File.ReadAllText(PathOf("persistent/game001/Store/English/productInfo.plist")));
         }
 
-        // J11: a later launch copies again only for an older, unreadable or interrupted copy, or a new single-game app version.
+        // A later launch copies again only for an older, unreadable or interrupted copy, or a new single-game app version.
         [Theory]
         [InlineData("older", true)]
         [InlineData("same", false)]
@@ -145,7 +144,7 @@ namespace Game.Tests
             Assert.Equal(copies, game.ResourcesPackages.Find("level1") != null);
         }
 
-        // J11: relaunching the running game, its name in any case, keeps the pack and what it loaded.
+        // Relaunching the running game, its name in any case, keeps the pack and what it loaded.
         [Fact]
         public void RelaunchOfTheRunningGameKeepsIt()
         {
@@ -155,7 +154,7 @@ namespace Game.Tests
             Assert.True(Held(Installed("game001", "game001_res")));
         }
 
-        // J12: a bundle held in the cache tier is used, not loaded a second time.
+        // A bundle held in the cache tier is used, not loaded a second time.
         [Fact]
         public void CachedBundleStillLoads()
         {
@@ -166,7 +165,7 @@ namespace Game.Tests
             Assert.Equal("alpha", game.LoadAsset<TextAsset>(SubText).text);
         }
 
-        // J11: launch errors.
+        // Launch errors.
         [Theory]
         [InlineData("AssetBundle", emErrorCode.LoadMainManifestFailed)]
         [InlineData("ResourcesManifest.cfg", emErrorCode.LoadResourcesManiFestFailed)]
@@ -179,7 +178,7 @@ namespace Game.Tests
             Assert.Equal(error, game.ErrorCode);
         }
 
-        // J12: a sub-game asset loads after its main-app dependency; a missing dependency gives null.
+        // A sub-game asset loads after its main-app dependency; a missing dependency gives null.
         [Theory, InlineData(true), InlineData(false)]
         public void LoadAssetLoadsDependenciesFirst(bool dependencyInstalled)
         {
@@ -197,7 +196,6 @@ namespace Game.Tests
             Assert.Equal(3, ((Texture2D)game.LoadAsset(typeof(Texture2D), SubTex)).width);
         }
 
-        // J12
         [Fact]
         public void LoadAssetAsyncAndSceneFinishLater()
         {
@@ -213,7 +211,7 @@ namespace Game.Tests
             Assert.Equal("Game001_TestScene", loaded);
         }
 
-        // J12: existence checks and names, from the manifests and the copied files.
+        // Existence checks and names, from the manifests and the copied files.
         [Fact]
         public void LookupsAnswerFromManifestsAndFiles()
         {
@@ -233,7 +231,7 @@ namespace Game.Tests
             Assert.Null(game.FindAllAssetBundleFilesNameByPackage("level9"));
         }
 
-        // J12: loaded bundles stay one second after the last load, then unload; UnloadAllAssetBundle at once.
+        // Loaded bundles stay one second after the last load, then unload; UnloadAllAssetBundle at once.
         [Fact]
         public void TemporaryBundlesUnloadASecondAfterTheLastLoad()
         {
@@ -253,7 +251,6 @@ namespace Game.Tests
             Assert.False(Held(res));
         }
 
-        // J16
         [Theory, InlineData(false), InlineData(true)]
         public void ResourcesManagerLoadsThroughEitherPattern(bool bundles)
         {

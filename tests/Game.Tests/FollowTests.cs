@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>J26 CircleTween01, J27 FollowMoving01, J28 FollowTouch, J31 TransformUtil, J32 config holders.</summary>
+    /// <summary>CircleTween01, FollowMoving01, FollowTouch, TransformUtil and the config holders.</summary>
     public class FollowTests : StandInTest
     {
         static void FixedSteps(int n)

@@ -19,7 +19,7 @@ namespace Game.Tests
             StepUntil(() => raised);
         }
 
-        // J13: the store plist follows the language, and the HUAWEI channel before it.
+        // The store plist follows the language, and the HUAWEI channel before it.
         [Theory]
         [InlineData(SystemLanguage.English, "GooglePlay", "en.unlock")]
         [InlineData(SystemLanguage.ChineseSimplified, "GooglePlay", "cn.unlock")]
@@ -37,7 +37,6 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("Game001Started"));
         }
 
-        // J14
         [Fact]
         public void QuitGameGoesToMainSceneAndDropsTheSubGame()
         {
@@ -56,7 +55,7 @@ namespace Game.Tests
             Assert.False(Held(Installed("game001", "game001_res")));
         }
 
-        // J15: the main app's plists are copied when missing, and synced on every run.
+        // The main app's plists are copied when missing, and synced on every run.
         [Fact]
         public void MainAppStoreSyncCopiesAndSyncsEachRun()
         {

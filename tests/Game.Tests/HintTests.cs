@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>J29 CircleTip and J30 FingerTip hints, their clips ending by animation events.</summary>
+    /// <summary>CircleTip and FingerTip hints, their clips ending by animation events.</summary>
     public class HintTests : StandInTest
     {
         readonly GameObject board;

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>J6 LuaBehaviourMain, J7 the Lua message components.</summary>
+    /// <summary>LuaBehaviourMain and the Lua message components.</summary>
     public class LuaBehaviourTests : StandInTest
     {
         // A class with New(); each hook records itself in the global `events`.

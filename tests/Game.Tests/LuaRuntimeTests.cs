@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>J3 main Lua runtime, J4 sub-game Lua runtime, J5 LuaUpdater.</summary>
+    /// <summary>The main Lua runtime, the sub-game Lua runtime and LuaUpdater.</summary>
     public class LuaRuntimeTests : StandInTest
     {
         const string Container = "Assets/MainApp/LuaScripts/";

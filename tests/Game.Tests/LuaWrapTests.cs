@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>J8 the generated wraps reached from Lua, J9 Parabola.</summary>
+    /// <summary>The generated wraps reached from Lua, and Parabola.</summary>
     public class LuaWrapTests : StandInTest
     {
         readonly LuaEnv env = new LuaEnv();
@@ -24,7 +24,7 @@ namespace Game.Tests
             env.Dispose();
         }
 
-        // J8: the generated wraps reached from Lua: enum values and __CastFrom, fields and methods.
+        // The generated wraps reached from Lua: enum values and __CastFrom, fields and methods.
         [Fact]
         public void WrapsReachEnumsFieldsAndMethodsFromLua()
         {

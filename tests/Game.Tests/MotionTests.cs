@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>J20–J25: animation and animator loops, wobble, blink, cross-fade and jump.</summary>
+    /// <summary>Animation and animator loops, wobble, blink, cross-fade and jump.</summary>
     public class MotionTests : StandInTest
     {
         static AnimationClip Clip(string name, float length) => new AnimationClip { name = name, length = length };
