@@ -92,7 +92,7 @@ public class GameManager : MonoSingleton<GameManager>
     
     private IEnumerator SyncIapData()
     {
-        SystemLanguage lang = SettingReader.ScriptableObject.Language;
+        SystemLanguage lang = IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.Language;
             
         string oldIapFile;
             

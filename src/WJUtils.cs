@@ -22,7 +22,7 @@ public static class WJUtils
     /// </summary>
     public static string GetChannelName()
     {
-        return SettingReader.ScriptableObject.Channel;
+        return IScriptableObjectReader<SettingReader, SettingAsset>.ScriptableObject.Channel;
     }
 
     public static string GetThisAppVerName()
